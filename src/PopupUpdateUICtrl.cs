@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Pop-up pointing the player to the store page.
+/// </summary>
+public class PopupUpdateUICtrl : PopupStandardUICtrl
+{
+	public UISprite logo;
+
+	void Start()
+	{
+		// This sets the GameObject's name, not the sprite drawn.
+		logo.name = "get_android";
+	}
+	
+	
+	protected void openStore()
+	{
+		Application.OpenURL( MainUICtrl.MARKET_URL);
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// Remote picture that also stores every texture it receives in the shared holder under userId.
+/// </summary>
+public class UIUserPicture : UIRemoteTexture {
+	public string userId;
+	
+	public void setTexture(Texture2D _text, bool ignoreHolder){
+		UserTextureHolder holder = UserTextureHolder.GetInstance();
+		holder.addTexture(userId, _text);
+		base.setTexture(_text);
+	}
+	
+	public void loadTexture(){
+		base.setTexture(UserTextureHolder.GetInstance().getTexture(userId));
+	}
+	
+	public override void setTexture(Texture2D _text){
+		setTexture(_text, false);
+	}
+	
+	public void getTexture(string _url){
+		
+		HTTPManager.getInstance().doGet(_url, HTTPManager.HTTPReturnType.IMAGE, parseTexture);
+	}
+	
+	protected void parseTexture(object _object){
+		if(_object != null){
+			((Texture2D)_object).Compress(false);
+			setTexture((Texture2D)_object, false);
+		}
+	}
+}
