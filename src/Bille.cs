@@ -17,7 +17,7 @@ public class Bille : VirtualBille
 	
 	public Bille( string _name, TypeBille _typeBille) : base( _name, _typeBille)
 	{
-		__gameObject = (GameObject)Instantiate( TypeBillesInfos.GetBillePattern( _typeBille));
+		__gameObject = (GameObject)GameObject.Instantiate( TypeBillesInfos.GetBillePattern( _typeBille));
 		__gameObject.name = _name;
 		// The path is looked up at the root, so the name must be unique and the object must not
 		// have a parent.
@@ -26,7 +26,7 @@ public class Bille : VirtualBille
 	
 	public Bille( string _name, float _diametre, float _x, float _z, int _number, int _initialNumber, TypeBille _typeBille) : base( _name, _typeBille)
 	{
-		__gameObject = (GameObject)Instantiate( TypeBillesInfos.GetBillePattern( _typeBille));
+		__gameObject = (GameObject)GameObject.Instantiate( TypeBillesInfos.GetBillePattern( _typeBille));
 		__gameObject.name = _name;
 		__textureObject = GameObject.Find( "/" + _name + "/bille");
 		
@@ -173,12 +173,12 @@ public class Bille : VirtualBille
 	public void destroy()
 	{
 		__gameObject.tag = "destroyed";
-		Destroy( __gameObject);
+		GameObject.Destroy( __gameObject);
 	}
 	
 	public void destroyImmediate()
 	{
-		DestroyImmediate( __gameObject);
+		GameObject.DestroyImmediate( __gameObject);
 	}
 	
 	public override Vector3 getPosition()

@@ -62,8 +62,8 @@ public class MovingBille : Bille
 		
 		// Removed right away so no more trigger or physics events fire in this frame; stopDelayed
 		// removes them at the end of the frame.
-		DestroyImmediate( __gameObject.GetComponent<CollisionTrigger>());
-		DestroyImmediate( __gameObject.rigidbody);
+		GameObject.DestroyImmediate( __gameObject.GetComponent<CollisionTrigger>());
+		GameObject.DestroyImmediate( __gameObject.rigidbody);
 		__gameObject.layer = LayerMask.NameToLayer( "Default");
 	}
 	
@@ -72,8 +72,8 @@ public class MovingBille : Bille
 		__isMoving = false;
 		__speed = Vector3.zero;
 		
-		Destroy( __gameObject.GetComponent<CollisionTrigger>());
-		Destroy( __gameObject.rigidbody);
+		GameObject.Destroy( __gameObject.GetComponent<CollisionTrigger>());
+		GameObject.Destroy( __gameObject.rigidbody);
 		__gameObject.layer = LayerMask.NameToLayer( "Default");
 	}
 	

@@ -80,7 +80,7 @@ public class VirtualBille
 		
 		if(__number > 0)	// Joue le son que si on décrémente pas une bille déjà disparue
 		{
-			SoundsManager.instance.playSound(SoundsManager.SoundType.BILLE_DECR);
+			SoundsManager.instance.playSound(SoundsManager.SOUNDS_BUBBLE_HIT);
 		}
 		
 		setNumber(__number);

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public enum TweenEquation{LINEAR, EASE_IN, EASE_OUT}
 
 namespace AnimationOrTween
 {

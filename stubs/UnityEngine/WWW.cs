@@ -1,0 +1,113 @@
+// Stand-in for the Unity engine: WWW downloads over real HTTP (GET, form POST; the standard http_proxy setting applies), WWWForm and AssetBundle.
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public sealed class AssetBundle : Object { }
+
+    public sealed class WWWForm
+    {
+        internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
+    }
+
+    public sealed class WWW : IWaitable
+    {
+        static readonly HttpClient client = new HttpClient();
+
+        readonly string url;
+        volatile bool done;
+        volatile byte[] data = new byte[0];
+        volatile string failure;
+
+        // The request starts at once and completes on a pool thread; a coroutine that yields this waits for it.
+        public WWW(string url) : this(url, (WWWForm)null) { }
+
+        public WWW(string url, WWWForm form)
+        {
+            this.url = url;
+            HttpRequestMessage request;
+            try
+            {
+                request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);
+                if (form != null) request.Content = new FormUrlEncodedContent(form.fields);
+            }
+            catch (System.Exception e) { Finish(null, e.Message); return; }
+            Task.Run(() => Fetch(request));
+        }
+
+        async Task Fetch(HttpRequestMessage request)
+        {
+            try
+            {
+                using (HttpResponseMessage response = await client.SendAsync(request).ConfigureAwait(false))
+                {
+                    byte[] body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    Finish(body, response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
+                }
+            }
+            catch (System.Exception e) { Finish(null, e.GetBaseException().Message); }
+        }
+
+        void Finish(byte[] body, string error)
+        {
+            data = body ?? new byte[0];
+            failure = error;
+            done = true;
+        }
+
+        bool IWaitable.keepWaiting { get { return !done; } }
+
+        public bool isDone { get { return done; } }
+
+        // Null when the request succeeded; otherwise the HTTP status or the failure's message.
+        public string error { get { return failure; } }
+
+        public byte[] bytes { get { return data; } }
+
+        public string text
+        {
+            get
+            {
+                string s = Encoding.UTF8.GetString(data);
+                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+            }
+        }
+
+        // A texture sized from the downloaded PNG/JPEG header (8x8 when the bytes are no image).
+        public Texture2D texture
+        {
+            get
+            {
+                Texture2D t = new Texture2D(8, 8);
+                t.LoadImage(data);
+                return t;
+            }
+        }
+
+        public AudioClip audioClip
+        {
+            get
+            {
+                string name = url;
+                int q = name.IndexOf('?');
+                if (q >= 0) name = name.Substring(0, q);
+                name = name.Substring(name.LastIndexOf('/') + 1);
+                return new AudioClip(System.IO.Path.GetFileNameWithoutExtension(name), 0f);
+            }
+        }
+
+        // Downloads here are never asset bundles.
+        public AssetBundle assetBundle { get { return null; } }
+
+        // Form-URL encoding: UTF-8, '+' for a space.
+        public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+
+        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
+    }
+}
