@@ -89,10 +89,6 @@ public class GameControllerArcade : GameController {
 		DESTROY_TIMER.stop ();
 	}
 
-	~GameControllerArcade() {
-		DESTROY_TIMER.callback = null;
-	}
-
 
 
 	public void levelLoaded() {
@@ -187,7 +183,7 @@ public class GameControllerArcade : GameController {
 		bool isLevelLost = __currentLevel.isLost(__nbDestroyedBilles, __nbCoups, __gameEngine.getBilles().Count);
 		bool isLevelFinished = __currentLevel.isFinished(__nbDestroyedBilles, __nbCoups, __gameEngine.getBilles().Count);
 
-		if (_bille.getType() == TypeBille.BOMBE) {
+		if (_bille.getType() == TypeBille.BOMBE && __view != null) {
 			__view.onBombeShot(_bille);
 		}
 
@@ -220,11 +216,13 @@ public class GameControllerArcade : GameController {
 			// 5.
 			if (__nbDestroyedBillesDuringThrow > 1) {
 				addScorePoints(5);
-				__view.onCombo(_bille, gainPoint + 5);
-				if (__nbDestroyedBillesDuringThrow % 3 == 0) {
+				if (__view != null) {
+					__view.onCombo(_bille, gainPoint + 5);
+				}
+				if (__nbDestroyedBillesDuringThrow % 3 == 0 && __view != null) {
 					__view.onBubbledozer();
 				}
-			} else {
+			} else if (__view != null) {
 				__view.onBilleDestroyed(_bille, gainPoint);
 			}
 

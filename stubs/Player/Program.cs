@@ -1,7 +1,10 @@
 // Stand-in for the Unity player: starts the game on its scene, runs the frame loop and takes the
 // player's input as typed commands, one a line, from standard input.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 
 public static class Program
@@ -43,6 +46,9 @@ public static class Program
 			case "print":
 				Print(Find(_words[1]).transform, "");
 				break;
+			case "get":
+				Console.WriteLine(_words[2] + " = " + Text(Get(Find(_words[1]), _words[2])));
+				break;
 			case "quit":
 				return false;
 			default:
@@ -76,18 +82,47 @@ public static class Program
 		return _text;
 	}
 
+	/// <summary>A member path read as the inspector's debug view shows it: a component type, then fields or properties at any visibility.</summary>
+	static object Get(GameObject _go, string _path)
+	{
+		string[] names = _path.Split('.');
+		object value = Array.Find(_go.GetComponents<Component>(), c => c.GetType().Name == names[0]);
+		for (int i = 1; i < names.Length; i++)
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+			FieldInfo field = null;
+			for (Type type = value.GetType(); field == null && type != null; type = type.BaseType)
+				field = type.GetField(names[i], flags);
+			value = field != null ? field.GetValue(value) : value.GetType().GetProperty(names[i], flags).GetValue(value);
+		}
+		return value;
+	}
+
+	static string Text(object _value)
+	{
+		if (_value is IEnumerable items && !(_value is string))
+		{
+			List<string> texts = new List<string>();
+			foreach (object item in items)
+				texts.Add(Text(item));
+			return "[" + string.Join(", ", texts) + "]";
+		}
+		return _value == null ? "null" : _value.ToString();
+	}
+
 	static void Print(Transform _t, string _indent)
 	{
 		GameObject go = _t.gameObject;
-		string line = _indent + go.name + (go.activeSelf ? "" : " (inactive)") + " at " + _t.position;
+		string line = _indent + go.name + (go.activeSelf ? "" : " (inactive)") + " at " + _t.position + " scale " + _t.localScale;
 		UILabel label = go.GetComponent<UILabel>();
 		if (label != null)
 			line += " text \"" + label.text + "\"";
+		Renderer renderer = go.GetComponent<Renderer>();
+		if (renderer != null)
+			foreach (Material material in renderer.materials)
+				line += " [" + (material.mainTexture != null ? material.mainTexture.name : "") + " " + material.color + "]";
 		Console.WriteLine(line);
-		foreach (Transform child in go.GetComponentsInChildren<Transform>(true))
-		{
-			if (child.parent == _t)
-				Print(child, _indent + "  ");
-		}
+		for (int i = 0; i < _t.childCount; i++)
+			Print(_t.GetChild(i), _indent + "  ");
 	}
 }

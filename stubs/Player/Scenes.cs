@@ -5,8 +5,8 @@ using UnityEngine;
 public static class Scenes
 {
 	// The enclosed field: x from -FieldHalfWidth to FieldHalfWidth, z from 0 to FieldDepth.
-	public const float FieldHalfWidth = 14f;
-	public const float FieldDepth = 44f;
+	public const float FieldHalfWidth = 16f;
+	public const float FieldDepth = 60f;
 
 	/// <summary>Every level name the code loads gets the same generic enclosed field.</summary>
 	public static void Register()
@@ -47,9 +47,11 @@ public static class Scenes
 
 		// Marbles placed in the scene, named as GameEngine.loadStaticBilles reads them.
 		Transform statics = Node("StaticBilles", terrain, Vector3.zero).transform;
-		Marble(statics, "Bille_classic3_1_3", new Vector3(-6, 0, 26), 4, false);
-		Marble(statics, "Bille_classic5_2_5", new Vector3(6, 0, 26), 4, false);
-		Marble(statics, "Bille_classic3_3_2", new Vector3(0, 0, 34), 4, false);
+		Marble(statics, "Bille_classic3_1_1", new Vector3(-8, 0, 40), 4, false);
+		Marble(statics, "Bille_classic3_2_1", new Vector3(0, 0, 42), 4, false);
+		Marble(statics, "Bille_classic3_3_1", new Vector3(8, 0, 40), 4, false);
+		Marble(statics, "Bille_classic3_4_2", new Vector3(-4, 0, 50), 4, false);
+		Marble(statics, "Bille_classic5_5_5", new Vector3(4, 0, 50), 4, false);
 
 		// The patterns that the code clones, kept well away from the field.
 		Marble(Node("PatternBilles", null, new Vector3(0, 0, -1000)).transform, "DefaultBille", Vector3.zero, 4, true);
@@ -129,6 +131,7 @@ public static class Scenes
 		GameObject go = new GameObject(_name);
 		go.transform.parent = _parent;
 		go.transform.localPosition = _localPosition;
+		go.transform.localScale = Vector3.one;
 		return go;
 	}
 }

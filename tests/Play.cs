@@ -1,0 +1,42 @@
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>Starts the code's own launcher on the player's level, and reads what the game keeps inside.</summary>
+static class Play
+{
+	/// <summary>The launcher scene; with marbles given, they replace the level's own static marbles.</summary>
+	public static GameControllerArcade Launcher(params (string name, float x, float z)[] _marbles)
+	{
+		EngineLoop.Reset();
+		Scenes.Level("launcher");
+		if (_marbles.Length > 0)
+		{
+			Transform statics = GameObject.Find("Terrain/StaticBilles").transform;
+			while (statics.childCount > 0)
+				Object.DestroyImmediate(statics.GetChild(0).gameObject);
+			foreach ((string name, float x, float z) in _marbles)
+				Scenes.Marble(statics, name, new Vector3(x, 0, z), 4, false);
+		}
+		Scenes.Sounds();
+		Launcher launcher = new GameObject("Launcher").AddComponent<Launcher>();
+		EngineLoop.RunFrame();
+		return Field<GameControllerArcade>(launcher, "__gameController");
+	}
+
+	public static T Field<T>(object _target, string _name)
+	{
+		for (System.Type type = _target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(_name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
+				return (T)field.GetValue(_target);
+		}
+		throw new System.MissingFieldException(_name);
+	}
+
+	public static void Fire()
+	{
+		Input.PressKey(KeyCode.Space);
+		EngineLoop.RunFrame();
+	}
+}
