@@ -182,8 +182,7 @@ public class MainUICtrl : UIController {
 		}
 		else if(getFSM().ActiveStateName.Equals("Home"))
 		{
-			// SendMessage calls a method by this name instead of raising an FSM event.
-			getFSM().SendMessage("show_multiplayer");
+			getFSM().SendEvent("show_multiplayer");
 		}
 	}
 

@@ -8,11 +8,7 @@ public class PlaySound : MonoBehaviour
 	
 	public AudioClip onActivateFalseSound;
 	
-	/// <summary>
-	/// This handler is named with a lowercase "onClick", so the OnClick message is not what it
-	/// receives.
-	/// </summary>
-	void onClick()
+	void OnClick()
 	{
 		
 		// Clips are played through SoundsManager's static instance, with the 0 passed as its

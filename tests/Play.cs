@@ -23,6 +23,16 @@ static class Play
 		return Field<GameControllerArcade>(launcher, "__gameController");
 	}
 
+	/// <summary>A new start of the game on the boot scene, up to the main FSM's boot.</summary>
+	public static void Boot()
+	{
+		EngineLoop.Reset();
+		global::Boot.Scene();
+		EngineLoop.RunFrame();
+		GameObject.Find("Main").SendMessage("boot");
+		EngineLoop.RunFrame();
+	}
+
 	public static T Field<T>(object _target, string _name)
 	{
 		for (System.Type type = _target.GetType(); type != null; type = type.BaseType)

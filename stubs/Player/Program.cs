@@ -12,7 +12,10 @@ public static class Program
 	public static void Main(string[] _args)
 	{
 		Scenes.Register();
-		Scenes.Launcher();
+		if (_args.Length > 0 && _args[0] == "launcher")
+			Scenes.Launcher();
+		else
+			Boot.Scene();
 		EngineLoop.RunFrame();
 		string line;
 		while ((line = Console.ReadLine()) != null)
@@ -46,6 +49,16 @@ public static class Program
 			case "print":
 				Print(Find(_words[1]).transform, "");
 				break;
+			case "active":
+				Find(_words[1]).SetActive(bool.Parse(_words[2]));
+				break;
+			case "state":
+				Find(_words[1]).GetComponent<PlayMakerFSM>().ActiveStateName = string.Join(" ", _words, 2, _words.Length - 2);
+				break;
+			case "prefs":
+				for (int i = 1; i < _words.Length; i++)
+					Console.WriteLine(_words[i] + " = " + (PlayerPrefs.HasKey(_words[i]) ? PlayerPrefs.GetString(_words[i]) : "(none)"));
+				break;
 			case "get":
 				Console.WriteLine(_words[2] + " = " + Text(Get(Find(_words[1]), _words[2])));
 				break;
@@ -66,8 +79,11 @@ public static class Program
 	static GameObject Find(string _path)
 	{
 		GameObject go = GameObject.Find(_path);
+		// The hidden screens are found under the UI root, as the inspector shows them.
+		if (go == null && Boot.root != null && Boot.root.transform.Find(_path) != null)
+			go = Boot.root.transform.Find(_path).gameObject;
 		if (go == null)
-			throw new ArgumentException("no active object " + _path);
+			throw new ArgumentException("no object " + _path);
 		return go;
 	}
 

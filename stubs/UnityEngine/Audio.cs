@@ -41,6 +41,10 @@ namespace UnityEngine
             System.Console.WriteLine("[sound] " + clip.name);
         }
 
-        public void Stop() { playing = false; }
+        public void Stop()
+        {
+            if (playing && clip != null) System.Console.WriteLine("[sound] " + clip.name + " stopped");
+            playing = false;
+        }
     }
 }

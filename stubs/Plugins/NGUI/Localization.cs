@@ -62,6 +62,7 @@ public class Localization : MonoBehaviour
 
 // Sets the label (or sprite name) on its object to the localized text of `key`, on Start, on each later
 // enable and when Localize() is called.
+[RequireComponent(typeof(UILabel))]
 public class UILocalize : MonoBehaviour
 {
     public string key;
