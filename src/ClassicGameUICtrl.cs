@@ -83,21 +83,15 @@ public class ClassicGameUICtrl : GameUICtrl
         }
     }
 
-    /// <summary>
-    /// This hides the base pause and is not virtual, so base-class calls still run the base
-    /// version. That version does not refresh the pause score.
-    /// </summary>
-    protected void pause()
+    protected override void pause()
     {
-        __playing = false;
-
         if (scorePause != null)
         {
             int scorePauseInt = __castedController.getScore();
             scorePause.text = scorePauseInt.ToString();
         }
 
-        getFSM().SendEvent("pause");
+        base.pause();
     }
 
     protected void resume()

@@ -51,10 +51,8 @@ public class UIUniversalStick : MonoBehaviour
 			
 			Vector3 pos = transform.localPosition;
 			pos.x = target.localPosition.x;
-			// Extents minus center plus min simplifies to max.x, so this lands on target's right
-			// edge plus padding.x.
-			pos.x += localTarget.extents.x - localTarget.center.x + padding.x;
-			pos.x += localTarget.min.x;
+			// This lands on target's right edge plus padding.x.
+			pos.x += localTarget.max.x + padding.x;
 	
 			// Calculate the offset -- i.e. where the edge of the window is
 			switch (side)

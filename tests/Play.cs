@@ -8,6 +8,7 @@ static class Play
 	public static GameControllerArcade Launcher(params (string name, float x, float z)[] _marbles)
 	{
 		EngineLoop.Reset();
+		Scenes.Shared();
 		Scenes.Level("launcher");
 		if (_marbles.Length > 0)
 		{
@@ -23,10 +24,13 @@ static class Play
 		return Field<GameControllerArcade>(launcher, "__gameController");
 	}
 
-	/// <summary>A new start of the game on the boot scene, up to the main FSM's boot.</summary>
+	/// <summary>A new start of the game on the boot scene, up to the main FSM's boot: a new process
+	/// would also start without the engine that the game screens share.</summary>
 	public static void Boot()
 	{
 		EngineLoop.Reset();
+		typeof(GameUICtrl).GetField("Engine", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Scenes.Register();
 		global::Boot.Scene();
 		EngineLoop.RunFrame();
 		GameObject.Find("Main").SendMessage("boot");

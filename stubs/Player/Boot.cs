@@ -34,6 +34,7 @@ public static class Boot
 	public static void Scene()
 	{
 		built.Clear();
+		Scenes.Shared();
 		root = new GameObject("UI Root");
 		root.transform.position = new Vector3(0, 1000, 0);
 		Add("Main", typeof(MainUICtrl), true);

@@ -57,7 +57,7 @@ public static class Program
 				break;
 			case "prefs":
 				for (int i = 1; i < _words.Length; i++)
-					Console.WriteLine(_words[i] + " = " + (PlayerPrefs.HasKey(_words[i]) ? PlayerPrefs.GetString(_words[i]) : "(none)"));
+					Console.WriteLine(_words[i] + " = " + (!PlayerPrefs.HasKey(_words[i]) ? "(none)" : PlayerPrefs.GetString(_words[i]) != "" ? PlayerPrefs.GetString(_words[i]) : PlayerPrefs.GetInt(_words[i]).ToString()));
 				break;
 			case "get":
 				Console.WriteLine(_words[2] + " = " + Text(Get(Find(_words[1]), _words[2])));
@@ -133,6 +133,9 @@ public static class Program
 		UILabel label = go.GetComponent<UILabel>();
 		if (label != null)
 			line += " text \"" + label.text + "\"";
+		UIWidget widget = go.GetComponent<UIWidget>();
+		if (widget != null && widget.alpha < 1)
+			line += " alpha " + widget.alpha;
 		Renderer renderer = go.GetComponent<Renderer>();
 		if (renderer != null)
 			foreach (Material material in renderer.materials)

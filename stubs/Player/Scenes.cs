@@ -14,13 +14,29 @@ public static class Scenes
 		Application.levelLoader = Level;
 	}
 
-	/// <summary>The generic level: what the code looks up by name in a level scene.</summary>
-	public static void Level(string _name)
+	/// <summary>What outlives the levels: the game camera and the patterns that the engine clones, kept well
+	/// away from the field (the engine reads the patterns once, when it is built).</summary>
+	public static void Shared()
 	{
 		GameObject camera = Node("GameCamera", null, new Vector3(0, 10, FieldDepth / 2));
 		camera.transform.eulerAngles = new Vector3(90, 0, 0);
 		camera.AddComponent<Camera>().orthographicSize = FieldDepth / 2;
 
+		Marble(Node("PatternBilles", null, new Vector3(0, 0, -1000)).transform, "DefaultBille", Vector3.zero, 4, true);
+		GameObject bonus = Node("Bonus_1", Node("PatternBonus", null, new Vector3(0, 0, -2000)).transform, Vector3.zero);
+		bonus.layer = LayerMask.NameToLayer("bonus");
+		SphereCollider bonusCollider = bonus.AddComponent<SphereCollider>();
+		bonusCollider.radius = 2.1805f;
+		bonusCollider.isTrigger = true;
+		bonus.AddComponent<BonusTrigger>();
+		Node("bille", bonus.transform, Vector3.zero).AddComponent<MeshRenderer>().materials = Materials(1);
+		GameObject bord = Node("DefaultBord", Node("PatternBord", null, new Vector3(0, 0, -3000)).transform, Vector3.zero);
+		Node("bille", bord.transform, Vector3.zero).AddComponent<MeshRenderer>().materials = Materials(1);
+	}
+
+	/// <summary>The generic level: what the code looks up by name in a level scene, all under Terrain.</summary>
+	public static void Level(string _name)
+	{
 		Transform terrain = Node("Terrain", null, Vector3.zero).transform;
 		Node("P1", terrain, Vector3.zero);
 		Node("P2", terrain, Vector3.zero);
@@ -52,23 +68,12 @@ public static class Scenes
 		Marble(statics, "Bille_classic3_3_1", new Vector3(8, 0, 40), 4, false);
 		Marble(statics, "Bille_classic3_4_2", new Vector3(-4, 0, 50), 4, false);
 		Marble(statics, "Bille_classic5_5_5", new Vector3(4, 0, 50), 4, false);
-
-		// The patterns that the code clones, kept well away from the field.
-		Marble(Node("PatternBilles", null, new Vector3(0, 0, -1000)).transform, "DefaultBille", Vector3.zero, 4, true);
-		GameObject bonus = Node("Bonus_1", Node("PatternBonus", null, new Vector3(0, 0, -2000)).transform, Vector3.zero);
-		bonus.layer = LayerMask.NameToLayer("bonus");
-		SphereCollider bonusCollider = bonus.AddComponent<SphereCollider>();
-		bonusCollider.radius = 2.1805f;
-		bonusCollider.isTrigger = true;
-		bonus.AddComponent<BonusTrigger>();
-		Node("bille", bonus.transform, Vector3.zero).AddComponent<MeshRenderer>().materials = Materials(1);
-		GameObject bord = Node("DefaultBord", Node("PatternBord", null, new Vector3(0, 0, -3000)).transform, Vector3.zero);
-		Node("bille", bord.transform, Vector3.zero).AddComponent<MeshRenderer>().materials = Materials(1);
 	}
 
 	/// <summary>The code's own test launcher on the generic level, with the sound manager that every shot uses.</summary>
 	public static void Launcher()
 	{
+		Shared();
 		Level("launcher");
 		Sounds();
 		new GameObject("Launcher").AddComponent<Launcher>();
