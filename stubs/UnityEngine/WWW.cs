@@ -18,14 +18,15 @@ namespace UnityEngine
 
     public sealed class WWW : IWaitable
     {
-        static readonly HttpClient client = new HttpClient();
+        static readonly HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
 
         readonly string url;
         volatile bool done;
         volatile byte[] data = new byte[0];
         volatile string failure;
 
-        // The request starts at once and completes on a pool thread; a coroutine that yields this waits for it.
+        // The request runs to its end at once, as if the network answered within the frame, so runs repeat
+        // exactly; a coroutine that yields this goes on at its next step.
         public WWW(string url) : this(url, (WWWForm)null) { }
 
         public WWW(string url, WWWForm form)
@@ -38,7 +39,7 @@ namespace UnityEngine
                 if (form != null) request.Content = new FormUrlEncodedContent(form.fields);
             }
             catch (System.Exception e) { Finish(null, e.Message); return; }
-            Task.Run(() => Fetch(request));
+            Task.Run(() => Fetch(request)).Wait();
         }
 
         async Task Fetch(HttpRequestMessage request)
