@@ -22,9 +22,9 @@ public class PokeballPika : MonoBehaviour {
 		// Needs at least two bubbles.
 		if(billeList != null && billeList.Count > 1){
 			IDictionaryEnumerator eki = billeList.GetEnumerator();
-			// Random.Range with ints excludes the maximum, so the last two entries are never
-			// picked.
-			int n = Random.Range(0, billeList.Count-2);
+			// Random.Range with ints excludes the maximum, so the last entry, the marble just fired,
+			// is never picked.
+			int n = Random.Range(0, billeList.Count-1);
 			int i = 0;
 			while(eki.MoveNext()){
 				if(i == n){

@@ -28,6 +28,10 @@ public class StreetFighterDebrit : MonoBehaviour {
 		iTween.MoveTo(gameObject, options);
 	}
 	
+	private void destroy(){
+		Destroy(gameObject);
+	}
+	
 	private void OnDestroy(){
 		Destroy(renderer.material);
 	}

@@ -62,6 +62,9 @@ public static class Program
 			case "get":
 				Console.WriteLine(_words[2] + " = " + Text(Get(Find(_words[1]), _words[2])));
 				break;
+			case "place":
+				SetPieces.Place(_words[1], Array.ConvertAll(_words[2..], w => float.Parse(w, CultureInfo.InvariantCulture)));
+				break;
 			case "quit":
 				return false;
 			default:
