@@ -15,6 +15,7 @@ public class AutoDisableTween : MonoBehaviour
 	
 	void OnEnable()
 	{
+		timeStarted = 0.0f;
 		updateTweenerInfo();
 	}
 	

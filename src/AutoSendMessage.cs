@@ -17,11 +17,11 @@ public class AutoSendMessage : MonoBehaviour
 
 	void Update()
 	{
-		// After the delay runs out, the message is sent again on every frame from then on, not
-		// only once.
+		// Once the delay runs out, the message is sent once and the component turns itself off.
 		if (Time.realtimeSinceStartup - start > delay)
 		{
 			target.SendMessage(message, SendMessageOptions.DontRequireReceiver);
+			enabled = false;
 		}
 	}
 }

@@ -9,8 +9,7 @@ public class PopupUpdateUICtrl : PopupStandardUICtrl
 
 	void Start()
 	{
-		// This sets the GameObject's name, not the sprite drawn.
-		logo.name = "get_android";
+		logo.spriteName = "get_android";
 	}
 	
 	

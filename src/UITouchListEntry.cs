@@ -37,8 +37,8 @@ public class UITouchListEntry : IgnoreTimeScale {
 	private void OnPress(bool _value){
 		if(!clicked && _value){
 			if(container != null){
-				// Panel height at press time; Update compares against it to detect that the list
-				// scrolled vertically, which cancels both click and swipe.
+				// Panel height at press time; Update and the release compare against it to detect
+				// that the list scrolled vertically, which cancels both click and swipe.
 				yStart = container.transform.localPosition.y;
 			}
 			scrolled = false;
@@ -53,6 +53,7 @@ public class UITouchListEntry : IgnoreTimeScale {
 			removeFade();
 			// A click needs all three: under maxXMoveForClick, released within dtClick seconds,
 			// and no vertical scroll since the press.
+			if(container != null && Mathf.Abs(container.transform.localPosition.y - yStart) > 10f) scrolled = true;
 			if(xMove < maxXMoveForClick && Time.realtimeSinceStartup - lastClick < dtClick && !scrolled){
 				// Call the input Call method
 				if(targetOnClick != null){

@@ -29,12 +29,13 @@ public static class Boot
 	};
 
 	public static GameObject root;
-	static readonly List<Component> built = new List<Component>();
+	internal static readonly List<Component> built = new List<Component>();
 
 	public static void Scene()
 	{
 		built.Clear();
 		Scenes.Shared();
+		Parts.Assets();
 		root = new GameObject("UI Root");
 		root.transform.position = new Vector3(0, 1000, 0);
 		Add("Main", typeof(MainUICtrl), true);

@@ -62,6 +62,7 @@ public static class Program
 			case "get":
 				Console.WriteLine(_words[2] + " = " + Text(Get(Find(_words[1]), _words[2])));
 				break;
+			case "add": Parts.Add(_words); break;
 			case "quit":
 				return false;
 			default:
@@ -95,7 +96,7 @@ public static class Program
 			return i;
 		if (float.TryParse(_text, NumberStyles.Float, CultureInfo.InvariantCulture, out float f))
 			return f;
-		return _text;
+		return Parts.Vector(_text) ?? _text;
 	}
 
 	/// <summary>A member path read as the inspector's debug view shows it: a component type, then fields or properties at any visibility.</summary>
