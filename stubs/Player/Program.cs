@@ -65,6 +65,7 @@ public static class Program
 			case "place":
 				SetPieces.Place(_words[1], Array.ConvertAll(_words[2..], w => float.Parse(w, CultureInfo.InvariantCulture)));
 				break;
+			case "add": Parts.Add(_words); break;
 			case "quit":
 				return false;
 			default:
@@ -98,7 +99,7 @@ public static class Program
 			return i;
 		if (float.TryParse(_text, NumberStyles.Float, CultureInfo.InvariantCulture, out float f))
 			return f;
-		return _text;
+		return Parts.Vector(_text) ?? _text;
 	}
 
 	/// <summary>A member path read as the inspector's debug view shows it: a component type, then fields or properties at any visibility.</summary>
