@@ -754,7 +754,7 @@ public class AdventureUICtrl : UIController
 		}
 		
 		// CLEAN PREVIOUS LINKS
-		foreach(UISendMessage msg in level.GetComponentsInChildren<UISendMessage>())
+		foreach(UISendMessage msg in level.GetComponentsInChildren<UISendMessage>(true))
 		{
 			// Removes the click and release handlers from the previous pass so that refreshes do
 			// not stack them. Unity's Destroy runs at the end of the frame. The handlers added
@@ -784,6 +784,15 @@ public class AdventureUICtrl : UIController
 			// GET STARS
 			nbStars = __manager.getLevelNbStars(_world.getId(),_level.getId());
 			
+			// UNLOCK ACTION
+			UISendMessage actionClick = level.AddComponent<UISendMessage>();
+			// OnClick calls open on this controller. The parameter "worldId_levelId" is split
+			// again in open.
+			actionClick.target = gameObject;
+			actionClick.trigger = "OnClick";
+			actionClick.function = "open";
+			actionClick.param = _world.getId() + "_" + _level.getId();
+			
 			// UPDATE PLAYABLE STATE
 			if(currentState != LEVEL_UNLOCK && currentState != LEVEL_UNLOCK_PLAYBLE)
 			{
@@ -798,15 +807,6 @@ public class AdventureUICtrl : UIController
 				borderColor.alpha = playable_level_alpha;
 				levelId.color = Color.white;
 				levelId.alpha = playable_level_alpha;
-				
-				// UNLOCK ACTION
-				UISendMessage actionClick = level.AddComponent<UISendMessage>();
-				// OnClick calls open on this controller. The parameter "worldId_levelId" is split
-				// again in open.
-				actionClick.target = gameObject;
-				actionClick.trigger = "OnClick";
-				actionClick.function = "open";
-				actionClick.param = _world.getId() + "_" + _level.getId();
 				
 				// CLEAN UI
 				if(specialLevel)
@@ -830,7 +830,7 @@ public class AdventureUICtrl : UIController
 				borderColor.color = EnvConstants.BLUE_COLOR;
 				currentState = LEVEL_UNLOCK;
 			}
-			 else if(nbStars == 0 && currentState != LEVEL_UNLOCK_PLAYBLE)
+			 else if(nbStars == 0 && !_lastLevel && currentState != LEVEL_UNLOCK_PLAYBLE)
 			{
 				borderColor.color = EnvConstants.GREEN_COLOR;
 				currentState = LEVEL_UNLOCK_PLAYBLE;

@@ -779,28 +779,33 @@ public class GameEngine
 
 				n.Normalize();
 				
-				int layerMask = ~((1 << LayerMask.NameToLayer("bonus")) | 
-				                  (1 << LayerMask.NameToLayer("Ignore Raycast")) |
-								  (1 << LayerMask.NameToLayer("DeathTrigger")));
-				Vector3 pos = __movingBille.getPosition();
-				float radius = __movingBille.getRadius();
-				int nbTest = 0;
-				// This back-off has no step limit, unlike the single-collision case.
-				while(Physics.CheckSphere(pos,radius,layerMask))
+				// destroyBille can call back into the controller, so __movingBille is checked
+				// again before it is used.
+				if(__movingBille != null)
 				{
-					pos -= __movingBille.getSpeed().normalized*0.03f;
-					nbTest++;
-				}
-				__movingBille.moveTo(pos.x,pos.z);
+					int layerMask = ~((1 << LayerMask.NameToLayer("bonus")) | 
+					                  (1 << LayerMask.NameToLayer("Ignore Raycast")) |
+									  (1 << LayerMask.NameToLayer("DeathTrigger")));
+					Vector3 pos = __movingBille.getPosition();
+					float radius = __movingBille.getRadius();
+					int nbTest = 0;
+					// This back-off has no step limit, unlike the single-collision case.
+					while(Physics.CheckSphere(pos,radius,layerMask))
+					{
+						pos -= __movingBille.getSpeed().normalized*0.03f;
+						nbTest++;
+					}
+					__movingBille.moveTo(pos.x,pos.z);
 				
-				__movingBille.collideWith(n);
+					__movingBille.collideWith(n);
 				
-				// on vérifie la mort de la bille.
-				// RE-VERIFICATION avant la fin de la frame pour palier à l'impact avec un autre collider.
-				float normalSpeedDot = Vector3.Dot(__touchedTriggerNormal,__movingBille.getSpeed()); 
-				if(__touchingDeathTrigger && normalSpeedDot < 0)
-				{
-					death();
+					// on vérifie la mort de la bille.
+					// RE-VERIFICATION avant la fin de la frame pour palier à l'impact avec un autre collider.
+					float normalSpeedDot = Vector3.Dot(__touchedTriggerNormal,__movingBille.getSpeed()); 
+					if(__touchingDeathTrigger && normalSpeedDot < 0)
+					{
+						death();
+					}
 				}
 			}
 		}

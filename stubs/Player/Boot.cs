@@ -46,6 +46,7 @@ public static class Boot
 			Add(name, type, false);
 		foreach (Component c in built.ToArray())
 			Wire(c);
+		AdventurePrefabs.Register(root);
 	}
 
 	static void Add(string _name, Type _type, bool _active)

@@ -24,7 +24,7 @@ public static class Program
 			if (line.Length == 0 || line.StartsWith("#"))
 				continue;
 			Console.WriteLine("> " + line);
-			if (!Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+			if (!Run(Array.ConvertAll(System.Text.RegularExpressions.Regex.Split(line, "\\s+(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)"), _w => _w.Trim('"'))))
 				break;
 		}
 	}
@@ -62,6 +62,7 @@ public static class Program
 			case "get":
 				Console.WriteLine(_words[2] + " = " + Text(Get(Find(_words[1]), _words[2])));
 				break;
+			case "marble": AdventurePrefabs.Marble(_words); break;
 			case "quit":
 				return false;
 			default:
