@@ -779,6 +779,13 @@ public class GameEngine
 
 				n.Normalize();
 				
+				// destroyBille can call back into the controller, so __movingBille is checked
+				// again before it is used.
+				if(__movingBille == null)
+				{
+					__collisions.Clear();
+					return;
+				}
 				int layerMask = ~((1 << LayerMask.NameToLayer("bonus")) | 
 				                  (1 << LayerMask.NameToLayer("Ignore Raycast")) |
 								  (1 << LayerMask.NameToLayer("DeathTrigger")));

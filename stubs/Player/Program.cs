@@ -24,7 +24,7 @@ public static class Program
 			if (line.Length == 0 || line.StartsWith("#"))
 				continue;
 			Console.WriteLine("> " + line);
-			if (!Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+			if (!Run(Array.ConvertAll(System.Text.RegularExpressions.Regex.Split(line, "\\s+(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)"), _w => _w.Trim('"'))))
 				break;
 		}
 	}
@@ -66,6 +66,7 @@ public static class Program
 				SetPieces.Place(_words[1], Array.ConvertAll(_words[2..], w => float.Parse(w, CultureInfo.InvariantCulture)));
 				break;
 			case "add": Parts.Add(_words); break;
+			case "marble": AdventurePrefabs.Marble(_words); break;
 			case "quit":
 				return false;
 			default:
