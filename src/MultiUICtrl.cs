@@ -491,11 +491,11 @@ public class MultiUICtrl : GameUICtrl
             int indexOtherPlayer = __castedController.getOtherPlayerIndex ();
 
             if (__opponentId == null || __opponentId.Equals (string.Empty)) {
-                __opponentId = __castedController.getPlayerId (indexOtherPlayer).ToString ();
+                __opponentId = __castedController.getPlayerId (indexOtherPlayer + 1).ToString ();
             }
             
             if (__opponentName == null || __opponentName.Equals (string.Empty)) {
-                __opponentName = __castedController.getPlayerName (indexOtherPlayer).ToString ();
+                __opponentName = __castedController.getPlayerName (indexOtherPlayer + 1).ToString ();
             }
             
             

@@ -1,14 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// Remote picture that also stores every texture it receives in the shared holder under userId.
+/// Remote picture that also stores every texture it downloads in the shared holder under userId.
 /// </summary>
 public class UIUserPicture : UIRemoteTexture {
 	public string userId;
 	
 	public void setTexture(Texture2D _text, bool ignoreHolder){
 		UserTextureHolder holder = UserTextureHolder.GetInstance();
-		holder.addTexture(userId, _text);
+		if(!ignoreHolder)
+			holder.addTexture(userId, _text);
 		base.setTexture(_text);
 	}
 	
@@ -17,7 +18,7 @@ public class UIUserPicture : UIRemoteTexture {
 	}
 	
 	public override void setTexture(Texture2D _text){
-		setTexture(_text, false);
+		setTexture(_text, true);
 	}
 	
 	public void getTexture(string _url){

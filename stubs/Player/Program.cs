@@ -89,6 +89,8 @@ public static class Program
 
 	static object Value(string _text)
 	{
+		if (_text.Length > 1 && _text.StartsWith("\"") && _text.EndsWith("\""))
+			return _text.Substring(1, _text.Length - 2);
 		if (bool.TryParse(_text, out bool b))
 			return b;
 		if (int.TryParse(_text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i))
@@ -136,6 +138,8 @@ public static class Program
 		UIWidget widget = go.GetComponent<UIWidget>();
 		if (widget != null && widget.alpha < 1)
 			line += " alpha " + widget.alpha;
+		if (widget is UITexture && widget.mainTexture != null)
+			line += " texture " + widget.mainTexture.name;
 		Renderer renderer = go.GetComponent<Renderer>();
 		if (renderer != null)
 			foreach (Material material in renderer.materials)

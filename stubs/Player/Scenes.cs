@@ -68,6 +68,8 @@ public static class Scenes
 		Marble(statics, "Bille_classic3_3_1", new Vector3(8, 0, 40), 4, false);
 		Marble(statics, "Bille_classic3_4_2", new Vector3(-4, 0, 50), 4, false);
 		Marble(statics, "Bille_classic5_5_5", new Vector3(4, 0, 50), 4, false);
+		if (_name.StartsWith("multi_level_"))
+			MultiPrefabs.Halves(terrain);
 	}
 
 	/// <summary>The code's own test launcher on the generic level, with the sound manager that every shot uses.</summary>

@@ -18,7 +18,23 @@ namespace UnityEngine
 
     public sealed class WWW : IWaitable
     {
-        static readonly HttpClient client = new HttpClient { Timeout = System.TimeSpan.FromSeconds(10) };
+        static HttpClient client;
+        static string clientProxy;
+
+        // http_proxy is read for each request (a test points it at a server started on any port); the client is
+        // made again when it changed.
+        static HttpClient Client()
+        {
+            string proxy = System.Environment.GetEnvironmentVariable("http_proxy") ?? "";
+            if (client == null || proxy != clientProxy)
+            {
+                HttpClientHandler handler = new HttpClientHandler();
+                if (proxy != "") handler.Proxy = new WebProxy(proxy);
+                client = new HttpClient(handler) { Timeout = System.TimeSpan.FromSeconds(10) };
+                clientProxy = proxy;
+            }
+            return client;
+        }
 
         readonly string url;
         volatile bool done;
@@ -46,7 +62,7 @@ namespace UnityEngine
         {
             try
             {
-                using (HttpResponseMessage response = await client.SendAsync(request).ConfigureAwait(false))
+                using (HttpResponseMessage response = await Client().SendAsync(request).ConfigureAwait(false))
                 {
                     byte[] body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                     Finish(body, response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
@@ -80,27 +96,27 @@ namespace UnityEngine
             }
         }
 
-        // A texture sized from the downloaded PNG/JPEG header (8x8 when the bytes are no image).
+        // A texture sized from the downloaded PNG/JPEG header (8x8 when the bytes are no image), named after the file.
         public Texture2D texture
         {
             get
             {
                 Texture2D t = new Texture2D(8, 8);
                 t.LoadImage(data);
+                t.name = FileName();
                 return t;
             }
         }
 
-        public AudioClip audioClip
+        public AudioClip audioClip { get { return new AudioClip(FileName(), 0f); } }
+
+        string FileName()
         {
-            get
-            {
-                string name = url;
-                int q = name.IndexOf('?');
-                if (q >= 0) name = name.Substring(0, q);
-                name = name.Substring(name.LastIndexOf('/') + 1);
-                return new AudioClip(System.IO.Path.GetFileNameWithoutExtension(name), 0f);
-            }
+            string name = url;
+            int q = name.IndexOf('?');
+            if (q >= 0) name = name.Substring(0, q);
+            name = name.Substring(name.LastIndexOf('/') + 1);
+            return System.IO.Path.GetFileNameWithoutExtension(name);
         }
 
         // Downloads here are never asset bundles.

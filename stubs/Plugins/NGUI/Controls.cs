@@ -31,7 +31,7 @@ public class UICheckbox : MonoBehaviour
     void Show() { if (checkSprite != null) checkSprite.alpha = mChecked ? 1f : 0f; }
 }
 
-// Typed text; it shows on `label` when there is one.
+// Typed text; it shows on `label` when there is one. OnInput adds what the keyboard typed.
 public class UIInput : MonoBehaviour
 {
     public UILabel label;
@@ -41,6 +41,8 @@ public class UIInput : MonoBehaviour
         get { return mText; }
         set { mText = value ?? ""; if (label != null) label.text = mText; }
     }
+
+    void OnInput(string input) { text = mText + input; }
 }
 
 public class UISlider : IgnoreTimeScale
