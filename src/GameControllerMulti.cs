@@ -138,8 +138,7 @@ public class GameControllerMulti : GameController
 			XmlNode root = xml.DocumentElement;
 			XmlAttributeCollection attribute = root.Attributes;
 			
-			// An abandoned game is deleted and nothing else is loaded. The arrays stay null, so
-			// the names log at the end of this method would fail.
+			// An abandoned game is deleted and nothing else is loaded.
 			int _abandon = int.Parse(attribute.GetNamedItem("abandon").InnerText);
 			if(_abandon == 1)
 			{
@@ -263,9 +262,9 @@ public class GameControllerMulti : GameController
 					loadStaticBilles();
 				else if(__staticBilles != null)
 					__staticBilles.SetActive(false);
+				
+				Debug.Log("NAMES : " + __playersName[0] + " / " + __playersName[1]);
 			}
-			
-			Debug.Log("NAMES : " + __playersName[0] + " / " + __playersName[1]);
 		}
 	}
 	

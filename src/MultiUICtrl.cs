@@ -844,8 +844,6 @@ public class MultiUICtrl : GameUICtrl
         Vector3 v = __canonP2.transform.localPosition;
         tweenPosition.from = v;
         tweenPosition.to = new Vector3 (v.x, v.y, v.z + 10);
-        tweenPosition.callWhenFinished = "finhideCanon";
-        tweenPosition.eventReceiver = this.gameObject;
         tweenPosition.Play (true);
     }
     

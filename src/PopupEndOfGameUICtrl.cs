@@ -57,6 +57,7 @@ public class PopupEndOfGameUICtrl : PopupStandardUICtrl
             messageLabelContent = messageLabelContent.Replace("[player]", _adversaireName.ToUpper());
             messageInputLabel.text = messageLabelContent;
         }
+        title.Localize();
 
         this.score.text = score;
 		addFriendLabel.text = Localization.instance.Get( "multi_add_friend").Replace( "[player]", _adversaireName);

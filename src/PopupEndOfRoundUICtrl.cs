@@ -39,6 +39,7 @@ public class PopupEndOfRoundUICtrl : PopupStandardUICtrl
             messageLabelContent = messageLabelContent.Replace("[player]", _adversaireName.ToUpper());
             messageInputLabel.text = messageLabelContent;
         }
+        title.Localize();
 
 		// Cleared on every call so text typed in a previous round is not sent again.
 		messageInput.text = string.Empty;

@@ -46,8 +46,11 @@ public class PopupMultiLeadboardUICtrl : PopupStandardUICtrl {
 	{
 		hideLoading();
 		
-		// A new list is made on every load; earlier rows are not destroyed here.
-		goList = new ArrayList();
+		// The rows of an earlier load are destroyed first.
+		if( goList != null)
+			destroyEntries();
+		else
+			goList = new ArrayList();
 		
 		XmlDocument xml = new XmlDocument();
 		xml.LoadXml((string)_obj);

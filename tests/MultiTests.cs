@@ -105,6 +105,13 @@ public class MultiTests : IDisposable
 		EngineLoop.RunFrames(3);
 	}
 
+	static void OpenRow(string _row)
+	{
+		OpenList();
+		multi.SendMessage("gameClicked", _row);
+		LoadAndPlay();
+	}
+
 	/// <summary>The level loaded and the game built, up to play; a pending replay is then played.</summary>
 	static void LoadAndPlay()
 	{
@@ -134,6 +141,59 @@ public class MultiTests : IDisposable
 		EngineLoop.RunFrames(_wait);
 		Play.Fire();
 		EngineLoop.RunFrames(250);
+	}
+
+	/// <summary>Alice starts a game against her friend Bob on level 3, throws and leaves him a message.</summary>
+	static void AliceStarts()
+	{
+		SignIn("Bob");
+		SignIn("Alice", "Bob:bob");
+		OpenList();
+		multi.SendMessage("getFriendsList");
+		EngineLoop.RunFrames(2);
+		Screen("Multi/friends/friendsList/Bob").SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		multi.SendMessage("setLevelId", "3");
+		LoadAndPlay();
+		Throw(55);
+		Screen("PopupEndOfTurn").SetActive(true);
+		Screen("PopupEndOfTurn/messageInput").SendMessage("OnInput", "your turn");
+		Screen("PopupEndOfTurn").SendMessage("sendMessage");
+		EngineLoop.RunFrames(2);
+	}
+
+	/// <summary>Bob opens the game, sees Alice's throw replayed, and throws.</summary>
+	static void BobAnswers()
+	{
+		SignIn("Bob");
+		OpenRow("1_18_3_alice");
+		Throw(0);
+	}
+
+	/// <summary>Alice sees Bob's throw, throws into her pit (round to Bob), then starts the next round. The
+	/// popups are shown as the FSM shows them, at the event, before their content is set.</summary>
+	static void AliceLosesARound()
+	{
+		SignIn("Alice", "Bob:bob");
+		Screen("PopupEndOfRound").SetActive(true);
+		OpenRow("1_17_3_bob");
+		Throw(10);
+		Screen("PopupEndOfRound/messageInput").SendMessage("OnInput", "well played");
+		Screen("PopupEndOfRound").SendMessage("sendMessage");
+		EngineLoop.RunFrames(2);
+		PlayOn();
+		Throw(55);
+	}
+
+	/// <summary>Bob sees Alice's fatal throw replayed (his round), then the next round's first throw, and throws.</summary>
+	static void BobWinsTheRound()
+	{
+		SignIn("Bob");
+		Screen("PopupEndOfRound").SetActive(true);
+		OpenRow("1_18_3_alice");
+		multi.SendMessage("loadNextRound");
+		PlayOn();
+		Throw(0);
 	}
 
 	[Fact]
@@ -206,6 +266,155 @@ public class MultiTests : IDisposable
 		EngineLoop.RunFrames(750);
 		multi.SendMessage("refresh");
 		Assert.Equal("refresh", Events()[Events().Count - 1]);
+		// Alice gives the game up meanwhile: Bob's list is older, the game he opens is deleted.
+		SecurityManager.Abandon(18, 1, null);
+		multi.SendMessage("gameClicked", "1_18_3_alice");
+		multi.SendMessage("loadLevel");
+		EngineLoop.RunFrame();
+		multi.SendMessage("initController");
+		EngineLoop.RunFrames(2);
+		Assert.StartsWith("GET del_game id_user=17 id_game=1 [game deleted]", Request("GET del_game"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void EachSideReplaysTheOthersThrowThenPlaysAndTheTurnPasses()
+	{
+		AliceStarts();
+		Assert.Equal("turn_end", Events()[Events().Count - 1]);
+		Assert.StartsWith("POST send_message id_game=1 message_to=17 message_text=your turn", Request("POST send_message"));
+
+		SignIn("Bob");
+		OpenList();
+		Assert.Equal("0 - 0, your turn", Screen("Multi/games/gameList").transform.GetChild(0).Find("Score").GetComponent<UILabel>().text);
+		multi.SendMessage("gameClicked", "1_18_3_alice");
+		LoadAndPlay();
+		// Alice's canon turned to her angle, her throw gave the board that she saved, the message shows.
+		Assert.Equal(new[] { "play_replay", "back", "show_message" }, Events());
+		Assert.Equal(44.8f, GameObject.Find("Terrain/Canons/P2/PtCanon/Canon").transform.localEulerAngles.y, 1);
+		Assert.Equal("your turn", Text("PopupShowMessage/messageLabel"));
+		Assert.Equal("BOB - 0\nALICE - 0", Text("Multi/gameScore"));
+		Assert.Equal("BOB's turn", Text("Multi/playerTurn"));
+		Throw(0);
+		Assert.StartsWith("POST set_game_state id_game=1 sender_name=Bob", Request("POST set_game_state"));
+		Assert.EndsWith("playing=18 -> <answer result=\"0\"/>", Request("POST set_game_state"));
+		Assert.Equal("turn_end", Events()[Events().Count - 1]);
+		// Both canons slide out together; the game's FSM goes on once.
+		List<string> game = Screen("Multi/gameFSM").GetComponent<PlayMakerFSM>().receivedEvents;
+		game.Clear();
+		multi.SendMessage("hideCanon");
+		EngineLoop.RunFrames(40);
+		Assert.Equal(new[] { "next" }, game);
+
+		SignIn("Alice", "Bob:bob");
+		OpenList();
+		Transform row = Screen("Multi/games/gameList").transform.GetChild(0);
+		Assert.Equal("0 - 0, your turn", row.Find("Score").GetComponent<UILabel>().text);
+		NoErrors();
+	}
+
+	[Fact]
+	public void ADeathLosesTheRoundWhichTheOtherWinsOnReplayThenTheLoserStartsTheNext()
+	{
+		AliceStarts();
+		BobAnswers();
+		AliceLosesARound();
+		Assert.StartsWith("POST end_round id_game=1 player1=17 player2=18", Request("POST end_round "));
+		Assert.Contains("score1=1 score2=0 my_user=18 sender_name=Alice playing=18", Request("POST end_round "));
+		Assert.Equal("Round lost!", Text("PopupEndOfRound/title"));
+		Assert.Equal("BOB - 1\n[78ce24]ALICE - 0", Text("PopupEndOfRound/score"));
+		Assert.StartsWith("POST new_round id_game=1 playing=17 sender_name=Alice", Request("POST new_round"));
+
+		SignIn("Bob");
+		Screen("PopupEndOfRound").SetActive(true);
+		OpenList();
+		Assert.Equal("0 - 0, your turn", Screen("Multi/games/gameList").transform.GetChild(0).Find("Score").GetComponent<UILabel>().text);
+		multi.SendMessage("gameClicked", "1_18_3_alice");
+		LoadAndPlay();
+		Assert.StartsWith("POST del_round id_user=17 id_game=1", Request("POST del_round"));
+		Assert.Equal("Round won!", Text("PopupEndOfRound/title"));
+		Assert.Equal("[78ce24]BOB - 1[2d94ce]\nALICE - 0", Text("PopupEndOfRound/score"));
+		Assert.Equal("well played", Text("PopupEndOfRound/messageLabel"));
+		multi.SendMessage("loadNextRound");
+		PlayOn();
+		Assert.Equal(new[] { "play_replay", "back" }, Events());
+		Assert.Equal("BOB - 1\nALICE - 0", Text("Multi/gameScore"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void TheFirstToThreeWinsThePopupsEndItTheHistoryCountsItAndTheRematchIsDuckedAndDeleted()
+	{
+		AliceStarts();
+		BobAnswers();
+		AliceLosesARound();
+		BobWinsTheRound();
+
+		SignIn("Alice", "Bob:bob");
+		Screen("PopupEndOfGame").SetActive(true);
+		OpenRow("1_17_3_bob");
+		Throw(0);
+		PlayOn();
+		Throw(0);
+		Assert.Contains("score1=3 score2=0 my_user=18 sender_name=Alice playing=-1", Request("POST end_round_new_round"));
+		Assert.Equal("game_end", Events()[Events().Count - 1]);
+		Assert.Equal("You lost!", Text("PopupEndOfGame/title"));
+		Assert.Equal("BOB - 3\n[78ce24]ALICE - 0", Text("PopupEndOfGame/score"));
+		Assert.Equal("Rematch", Text("PopupEndOfGame/rematchButtonLabel"));
+		Screen("PopupEndOfGame/rematchsendMessage").SendMessage("OnClick");
+		multi.SendMessage("processRematch");
+		Assert.Equal("new_game", Events()[Events().Count - 1]);
+		multi.SendMessage("destroyLevel");
+		EngineLoop.RunFrame();
+		multi.SendMessage("setLevelId", "3");
+		LoadAndPlay();
+		Throw(55);
+		Assert.StartsWith("POST new_game player1=17 player2=18", Request("POST new_game"));
+		OpenList();
+		Assert.Equal(1, Screen("Multi/games/gameList").transform.childCount);
+
+		SignIn("Bob");
+		Screen("PopupEndOfGame").SetActive(true);
+		Screen("PopupEndOfRound").SetActive(true);
+		OpenList();
+		Assert.Equal(1, Screen("Multi/games/gameList").transform.childCount);
+		Assert.Equal("0 - 1, your turn", Screen("Multi/games/gameList").transform.GetChild(0).Find("Score").GetComponent<UILabel>().text);
+		multi.SendMessage("gameClicked", "1_18_3_alice");
+		LoadAndPlay();
+		Assert.Equal("Round won!", Text("PopupEndOfRound/title"));
+		multi.SendMessage("loadNextRound");
+		PlayOn();
+		Assert.Contains("winner=\"1\"", Request("GET del_game id_user=17"));
+		Assert.Equal("You won!", Text("PopupEndOfGame/title"));
+		Assert.Equal("[78ce24]BOB - 3[2d94ce]\nALICE - 0", Text("PopupEndOfGame/score"));
+		Assert.Equal("Alice wants a rematch!", Text("PopupEndOfGame/rematchProposition"));
+		Screen("PopupEndOfGame").SendMessage("addOpponentFriend");
+		EngineLoop.RunFrames(2);
+		Assert.Equal("Friend added!", Text("PopupEndOfGame/addFriendLabel"));
+		Screen("PopupEndOfGame/quitsendMessage").SendMessage("OnClick");
+		multi.SendMessage("duck");
+		EngineLoop.RunFrame();
+		Assert.StartsWith("GET abandon id_user=17 id_game=2", Request("GET abandon"));
+		GameObject history = Screen("PopupMultiLeadboard");
+		history.SetActive(true);
+		for (int i = 0; i < 2; i++)
+		{
+			history.SendMessage("historyHasChanged");
+			history.SendMessage("getHistory");
+			EngineLoop.RunFrames(2);
+		}
+		Assert.Equal(1, Screen("PopupMultiLeadboard/table").transform.childCount);
+		Assert.Equal("1", Text("PopupMultiLeadboard/table/18/Victory"));
+		Assert.Equal("0", Text("PopupMultiLeadboard/table/18/Defeat"));
+
+		SignIn("Alice", "Bob:bob");
+		OpenList();
+		Transform row = Screen("Multi/games/gameList").transform.GetChild(0);
+		Assert.Equal("Bob gave up", row.Find("Score").GetComponent<UILabel>().text);
+		multi.SendMessage("gameClicked", "2_17_3_bob");
+		EngineLoop.RunFrame();
+		Assert.StartsWith("GET del_game id_user=18 id_game=2 [game deleted]", Request("GET del_game id_user=18"));
+		Assert.Equal(0, Screen("Multi/games/gameList").transform.childCount);
 		NoErrors();
 	}
 }
