@@ -491,11 +491,11 @@ public class MultiUICtrl : GameUICtrl
             int indexOtherPlayer = __castedController.getOtherPlayerIndex ();
 
             if (__opponentId == null || __opponentId.Equals (string.Empty)) {
-                __opponentId = __castedController.getPlayerId (indexOtherPlayer).ToString ();
+                __opponentId = __castedController.getPlayerId (indexOtherPlayer + 1).ToString ();
             }
             
             if (__opponentName == null || __opponentName.Equals (string.Empty)) {
-                __opponentName = __castedController.getPlayerName (indexOtherPlayer).ToString ();
+                __opponentName = __castedController.getPlayerName (indexOtherPlayer + 1).ToString ();
             }
             
             
@@ -844,8 +844,6 @@ public class MultiUICtrl : GameUICtrl
         Vector3 v = __canonP2.transform.localPosition;
         tweenPosition.from = v;
         tweenPosition.to = new Vector3 (v.x, v.y, v.z + 10);
-        tweenPosition.callWhenFinished = "finhideCanon";
-        tweenPosition.eventReceiver = this.gameObject;
         tweenPosition.Play (true);
     }
     

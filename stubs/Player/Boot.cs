@@ -48,6 +48,7 @@ public static class Boot
 		foreach (Component c in built.ToArray())
 			Wire(c);
 		AdventurePrefabs.Register(root);
+		MultiPrefabs.Build();
 	}
 
 	static void Add(string _name, Type _type, bool _active)
