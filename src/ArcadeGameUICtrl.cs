@@ -334,8 +334,6 @@ public class ArcadeGameUICtrl : GameUICtrl
             scoreFinPartie.text = "SCORE " + score;
         }
         bool newHighScore = SavedInfosManager.getInstance().saveArcadeScore(score);
-        // saveScore fires "death" itself, so onDeath ends up sending it twice.
-        getFSM().SendEvent("death");
         if (newHighScore)
         {
             highScoreFinPartie.alpha = 0;

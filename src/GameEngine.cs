@@ -1133,6 +1133,8 @@ public class GameEngine
 		// Dictionary.Add throws if the name is already present, so marble names must be unique
 		// until they are removed.
 		__mapBilles.Add(_bille.getName(),_bille);
+		// The last marble may have gone while in the death trigger, which sends no OnTriggerExit.
+		__touchingDeathTrigger = false;
 	}
 	
 	public void addNewStaticBille(Bille _bille)

@@ -46,6 +46,7 @@ public static class Boot
 			Add(name, type, false);
 		foreach (Component c in built.ToArray())
 			Wire(c);
+		ArcadePrefabs.Build();
 	}
 
 	static void Add(string _name, Type _type, bool _active)
