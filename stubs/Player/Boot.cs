@@ -47,6 +47,7 @@ public static class Boot
 			Add(name, type, false);
 		foreach (Component c in built.ToArray())
 			Wire(c);
+		ArcadePrefabs.Build();
 		AdventurePrefabs.Register(root);
 		MultiPrefabs.Build();
 	}
