@@ -104,6 +104,7 @@ public static class Parts
 	/// missing ones along the path are made, the first under the UI root.</summary>
 	static GameObject Place(string _path, bool _make)
 	{
+		_path = _path.Trim('"');
 		GameObject go = GameObject.Find(_path);
 		if (go == null && Boot.root != null && Boot.root.transform.Find(_path) != null)
 			go = Boot.root.transform.Find(_path).gameObject;

@@ -24,7 +24,7 @@ public static class Program
 			if (line.Length == 0 || line.StartsWith("#"))
 				continue;
 			Console.WriteLine("> " + line);
-			if (!Run(Array.ConvertAll(System.Text.RegularExpressions.Regex.Split(line, "\\s+(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)"), _w => _w.Trim('"'))))
+			if (!Run(System.Text.RegularExpressions.Regex.Split(line, "\\s+(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)")))
 				break;
 		}
 	}
@@ -83,6 +83,7 @@ public static class Program
 
 	static GameObject Find(string _path)
 	{
+		_path = _path.Trim('"');
 		GameObject go = GameObject.Find(_path);
 		// The hidden screens are found under the UI root, as the inspector shows them.
 		if (go == null && Boot.root != null && Boot.root.transform.Find(_path) != null)
