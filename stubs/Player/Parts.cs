@@ -102,10 +102,11 @@ public static class Parts
 
 	/// <summary>The object at PATH as the player finds it (hidden ones under the UI root); with _make, the
 	/// missing ones along the path are made, the first under the UI root.</summary>
-	static GameObject Place(string _path, bool _make)
+	internal static GameObject Place(string _path, bool _make)
 	{
 		_path = _path.Trim('"');
 		GameObject go = GameObject.Find(_path);
+		// The hidden screens are found under the UI root, as the inspector shows them.
 		if (go == null && Boot.root != null && Boot.root.transform.Find(_path) != null)
 			go = Boot.root.transform.Find(_path).gameObject;
 		if (go != null)

@@ -83,14 +83,7 @@ public static class Program
 
 	static GameObject Find(string _path)
 	{
-		_path = _path.Trim('"');
-		GameObject go = GameObject.Find(_path);
-		// The hidden screens are found under the UI root, as the inspector shows them.
-		if (go == null && Boot.root != null && Boot.root.transform.Find(_path) != null)
-			go = Boot.root.transform.Find(_path).gameObject;
-		if (go == null)
-			throw new ArgumentException("no object " + _path);
-		return go;
+		return Parts.Place(_path, false);
 	}
 
 	static object Value(string _text)
