@@ -1,4 +1,4 @@
-// Stand-in for the adventure prefabs (map world panel and level button, score notices), the adventure screens' inspector values, and the player's marble command.
+// Stand-in for the adventure prefabs (map world panel and level button; the score notices come from ArcadePrefabs), the adventure screens' inspector values, and the player's marble command.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,10 +15,6 @@ public static class AdventurePrefabs
 		EngineLoop.BeginAssets();
 		Resources.Register("adventure_world", World());
 		Resources.Register("adventure_level", Level());
-		// The arcade screen loads the same notices; whichever builder comes first registers them.
-		foreach (string name in new[] { "notif", "bbdozer" })
-			if (Resources.Load(name) == null)
-				Resources.Register(name, Notice(name));
 		EngineLoop.EndAssets();
 
 		AdventureUICtrl map = _root.transform.Find("Adventure").GetComponent<AdventureUICtrl>();
@@ -64,21 +60,6 @@ public static class AdventurePrefabs
 		for (int i = 1; i <= 3; i++)
 			Node("star_" + i, level.transform, new Vector3(30 * (i - 2), 40, 0), new Vector3(60, 57, 1)).AddComponent<UISprite>().spriteName = "star";
 		return level;
-	}
-
-	/// <summary>A notice: a label that fades out, then the notice destroys itself.</summary>
-	static GameObject Notice(string _name)
-	{
-		GameObject notice = new GameObject(_name);
-		notice.AddComponent<StandardActions>();
-		TweenAlpha fade = notice.AddComponent<TweenAlpha>();
-		fade.from = 1;
-		fade.to = 0;
-		fade.duration = 0.6f;
-		fade.eventReceiver = notice;
-		fade.callWhenFinished = "destroy";
-		Node("Label", notice.transform, Vector3.zero, new Vector3(20, 20, 1)).AddComponent<UILabel>();
-		return notice;
 	}
 
 	static GameObject Node(string _name, Transform _parent, Vector3 _localPosition, Vector3 _scale)
