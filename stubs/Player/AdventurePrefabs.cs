@@ -64,9 +64,7 @@ public static class AdventurePrefabs
 
 	static GameObject Node(string _name, Transform _parent, Vector3 _localPosition, Vector3 _scale)
 	{
-		GameObject go = new GameObject(_name);
-		go.transform.parent = _parent;
-		go.transform.localPosition = _localPosition;
+		GameObject go = Scenes.Node(_name, _parent, _localPosition);
 		go.transform.localScale = _scale;
 		return go;
 	}

@@ -133,7 +133,7 @@ public static class Scenes
 		return materials;
 	}
 
-	static GameObject Node(string _name, Transform _parent, Vector3 _localPosition)
+	internal static GameObject Node(string _name, Transform _parent, Vector3 _localPosition)
 	{
 		GameObject go = new GameObject(_name);
 		go.transform.parent = _parent;
