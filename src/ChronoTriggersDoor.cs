@@ -10,6 +10,8 @@ public class ChronoTriggersDoor : MonoBehaviour {
 	/// runs.
 	/// </summary>
 	private void OnTriggerEnter(Collider _col){
+		// Stopped without joining the static marbles, so it stays the moving marble until destroyBubble.
+		GameEngine.GetInstance().stopMovingBille();
 		Hashtable options = new Hashtable();
 		options.Add("scale", Vector3.zero);
 		options.Add("time", 0.5f);

@@ -152,14 +152,17 @@ public class SetPieceTests
 		Assert.InRange(marble.position.z, 30f, 40f);
 	}
 
-	[Fact]
-	public void TheTimeGateSwallowsTheMarbleAndTheCanonComesBackWithoutALifeLost()
+	[Theory]
+	[InlineData(0.5f, 14f)]
+	[InlineData(6.1f, 28f)] // reached slowly, the marble stops during the door's pull
+	public void TheTimeGateSwallowsTheMarbleAndTheCanonComesBackWithoutALifeLost(float _x, float _z)
 	{
 		GameControllerArcade controller = Play.Launcher();
-		PlaceAndFire("ChronoTriggersDoor", 0.5f, 14);
-		EngineLoop.RunFrames(13);
-		Assert.True(Played("chrono_door"));
-		EngineLoop.RunFrames(26);
+		PlaceAndFire("ChronoTriggersDoor", _x, _z);
+		bool played = false;
+		for (int i = 0; i < 300; i++, EngineLoop.RunFrame())
+			played |= Played("chrono_door");
+		Assert.True(played);
 		Assert.Null(GameObject.Find("/Bille_1"));
 		Assert.False(GameEngine.GetInstance().isBilleMoving());
 		Assert.True(Play.Field<bool>(GameEngine.GetInstance(), "__canonEnabled"));
