@@ -6,7 +6,7 @@ using UnityEngine;
 public static class MultiPrefabs
 {
 	/// <summary>Registers the prefabs that the two-player screens load from Resources, then sets up the
-	/// tables and spinners of the boot scene's Multi screen and its popups, the settings' checkboxes and the
+	/// tables and spinners of the boot scene's Multi screen and its popups, Main's spinner, the settings' checkboxes and the
 	/// end-of-game buttons and add-friend box.</summary>
 	public static void Build()
 	{
@@ -19,6 +19,7 @@ public static class MultiPrefabs
 		Scroll(multi.gameList, "games");
 		Scroll(multi.friendsList, "friends");
 		Spinner(multi.loading);
+		Spinner(Boot.root.transform.Find("Main").GetComponent<MainUICtrl>().loading);
 		PopupConfigUICtrl config = Boot.root.transform.Find("PopupConfig").GetComponent<PopupConfigUICtrl>();
 		Spinner(config.loading);
 		Switch(config.checkboxMusic, "switchMusic");
