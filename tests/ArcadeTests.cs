@@ -246,7 +246,7 @@ public class ArcadeTests
 		Screen().onArcadeComplete();
 		Assert.Equal("end_game", Events()[Events().Count - 1]);
 		Assert.Equal("All levels complete!", Text("levelcomplete"));
-		Screen().StartCoroutine(Screen().animateBonusLife());
+		arcade.SendMessage("animateBonusLife");
 		Assert.Contains("Life bonus\n+10", Notices());
 		EngineLoop.RunFrames(2 * 40 + 50 + 2);
 		Assert.Equal("SCORE 34", Text("scoreScreen"));
