@@ -274,6 +274,10 @@ public class MultiTests : IDisposable
 		multi.SendMessage("initController");
 		EngineLoop.RunFrames(2);
 		Assert.StartsWith("GET del_game id_user=17 id_game=1 [game deleted]", Request("GET del_game"));
+		Assert.Equal("back", Events()[Events().Count - 1]);
+		Assert.False(Field<GameObject>("loading").activeSelf);
+		OpenList();
+		Assert.Equal(0, Screen("Multi/games/gameList").transform.childCount);
 		NoErrors();
 	}
 
