@@ -218,9 +218,9 @@ public class GameControllerArcade : GameController {
 				addScorePoints(5);
 				if (__view != null) {
 					__view.onCombo(_bille, gainPoint + 5);
-				}
-				if (__nbDestroyedBillesDuringThrow % 3 == 0 && __view != null) {
-					__view.onBubbledozer();
+					if (__nbDestroyedBillesDuringThrow % 3 == 0) {
+						__view.onBubbledozer();
+					}
 				}
 			} else if (__view != null) {
 				__view.onBilleDestroyed(_bille, gainPoint);

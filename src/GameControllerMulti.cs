@@ -875,9 +875,10 @@ public class GameControllerMulti : GameController
 	protected void abandonGameDeleted(object _result)
 	{
 		if(__view != null)
+		{
 			__view.hideLoading();
-		if(__view != null)
 			__view.back();
+		}
 	}
 	
 	public string getLevelId()
