@@ -213,8 +213,7 @@ namespace UnityEngine
                 mb.m_started = true;
                 MethodInfo m = Messages.Lifecycle(mb.GetType(), Messages.Start);
                 if (m == null) continue;
-                object r = Invoke(mb, m, null);
-                if (r is IEnumerator routine && !mb.m_destroyed) mb.StartCoroutine(routine);
+                Message(mb, m, null);
             }
         }
 
@@ -264,6 +263,12 @@ namespace UnityEngine
         {
             MethodInfo m = Messages.Lifecycle(mb.GetType(), message);
             if (m != null) Invoke(mb, m, null);
+        }
+
+        // Calls a message; one that returns IEnumerator runs as a coroutine, as Unity starts it.
+        internal static void Message(MonoBehaviour mb, MethodInfo m, object[] args)
+        {
+            if (Invoke(mb, m, args) is IEnumerator routine && !mb.m_destroyed) mb.StartCoroutine(routine);
         }
 
         // Calls a script method; an exception is printed (message and stack) and swallowed, as Unity does.

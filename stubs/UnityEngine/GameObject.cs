@@ -159,8 +159,7 @@ namespace UnityEngine
                     if (reportMismatch) Debug.LogError("Failed to call function " + methodName + " of class " + mb.GetType().Name + ". Calling function " + methodName + " with no parameters but the function requires 1.");
                     continue;
                 }
-                // A method that returns IEnumerator runs as a coroutine, as Unity starts it.
-                if (EngineLoop.Invoke(mb, m, n == 0 ? null : new[] { value }) is System.Collections.IEnumerator routine && !mb.m_destroyed) mb.StartCoroutine(routine);
+                EngineLoop.Message(mb, m, n == 0 ? null : new[] { value });
             }
             return received;
         }
