@@ -21,8 +21,8 @@ public static class AdventurePrefabs
 		map.worldContainer.AddComponent<UITable>().columns = 0;
 		map.worldContainer.AddComponent<UICenterOnChild>();
 		AdventureGameUICtrl game = _root.transform.Find("Adventure game").GetComponent<AdventureGameUICtrl>();
-		Node("Bubble", game.currentBubbleContainer.transform, Vector3.zero, new Vector3(60, 60, 1)).AddComponent<UISprite>();
-		Node("Bubble", game.nextBubbleContainer.transform, Vector3.zero, new Vector3(40, 40, 1)).AddComponent<UISprite>();
+		Scenes.Node("Bubble", game.currentBubbleContainer.transform, Vector3.zero, new Vector3(60, 60, 1)).AddComponent<UISprite>();
+		Scenes.Node("Bubble", game.nextBubbleContainer.transform, Vector3.zero, new Vector3(40, 40, 1)).AddComponent<UISprite>();
 		foreach (GameObject button in new[] { game.nextLevelButton, game.restartLevelButton })
 		{
 			TweenScale pulse = button.AddComponent<TweenScale>();
@@ -40,8 +40,8 @@ public static class AdventurePrefabs
 	static GameObject World()
 	{
 		GameObject world = new GameObject("adventure_world");
-		Node("Name", Node("Title", world.transform, Vector3.zero, Vector3.one).transform, Vector3.zero, new Vector3(200, 40, 1)).AddComponent<UILabel>();
-		UITable levels = Node("Levels", world.transform, new Vector3(-200, -60, 0), Vector3.one).AddComponent<UITable>();
+		Scenes.Node("Name", Scenes.Node("Title", world.transform, Vector3.zero).transform, Vector3.zero, new Vector3(200, 40, 1)).AddComponent<UILabel>();
+		UITable levels = Scenes.Node("Levels", world.transform, new Vector3(-200, -60, 0)).AddComponent<UITable>();
 		levels.columns = 4;
 		levels.padding = new Vector2(5, 5);
 		return world;
@@ -53,20 +53,13 @@ public static class AdventurePrefabs
 		GameObject level = new GameObject("adventure_level");
 		level.AddComponent<UIDragPanelContents>();
 		level.AddComponent<BoxCollider>().size = new Vector3(80, 80, 0);
-		Node("Bubble", level.transform, Vector3.zero, new Vector3(80, 80, 1)).AddComponent<UISprite>().spriteName = "bubble_adventure";
-		Node("ID", level.transform, Vector3.zero, new Vector3(30, 30, 1)).AddComponent<UILabel>();
-		Node("Locker", level.transform, new Vector3(20, -20, 0), new Vector3(30, 30, 1)).AddComponent<UISprite>().spriteName = "locker";
-		Node("Stars Needed", level.transform, new Vector3(0, -25, 0), new Vector3(40, 20, 1)).AddComponent<UILabel>();
+		Scenes.Node("Bubble", level.transform, Vector3.zero, new Vector3(80, 80, 1)).AddComponent<UISprite>().spriteName = "bubble_adventure";
+		Scenes.Node("ID", level.transform, Vector3.zero, new Vector3(30, 30, 1)).AddComponent<UILabel>();
+		Scenes.Node("Locker", level.transform, new Vector3(20, -20, 0), new Vector3(30, 30, 1)).AddComponent<UISprite>().spriteName = "locker";
+		Scenes.Node("Stars Needed", level.transform, new Vector3(0, -25, 0), new Vector3(40, 20, 1)).AddComponent<UILabel>();
 		for (int i = 1; i <= 3; i++)
-			Node("star_" + i, level.transform, new Vector3(30 * (i - 2), 40, 0), new Vector3(60, 57, 1)).AddComponent<UISprite>().spriteName = "star";
+			Scenes.Node("star_" + i, level.transform, new Vector3(30 * (i - 2), 40, 0), new Vector3(60, 57, 1)).AddComponent<UISprite>().spriteName = "star";
 		return level;
-	}
-
-	static GameObject Node(string _name, Transform _parent, Vector3 _localPosition, Vector3 _scale)
-	{
-		GameObject go = Scenes.Node(_name, _parent, _localPosition);
-		go.transform.localScale = _scale;
-		return go;
 	}
 
 	/// <summary>The marble command: `marble NAME X Z` puts a marble so named at (X, Z) among the static marbles

@@ -106,10 +106,7 @@ public static class Boot
 
 	static object Make(Component _owner, string _name, Type _type)
 	{
-		GameObject go = new GameObject(_name);
-		go.transform.parent = _owner.transform;
-		go.transform.localPosition = Vector3.zero;
-		go.transform.localScale = Vector3.one;
+		GameObject go = Scenes.Node(_name, _owner.transform, Vector3.zero);
 		if (_type == typeof(GameObject))
 			return go;
 		Component c = go.AddComponent(_type);

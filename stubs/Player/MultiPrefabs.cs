@@ -95,11 +95,7 @@ public static class MultiPrefabs
 
 	static T Widget<T>(GameObject _parent, string _name, Vector3 _size) where T : Component
 	{
-		GameObject go = new GameObject(_name);
-		go.transform.parent = _parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		go.transform.localScale = _size;
-		return go.AddComponent<T>();
+		return Scenes.Node(_name, _parent.transform, Vector3.zero, _size).AddComponent<T>();
 	}
 
 	static void Picture(GameObject _row)
@@ -112,10 +108,7 @@ public static class MultiPrefabs
 	/// <summary>A table laid out in a clipped panel that scrolls, as the list's parent is in the scene.</summary>
 	static void Scroll(GameObject _table, string _panel)
 	{
-		GameObject panel = new GameObject(_panel);
-		panel.transform.parent = _table.transform.parent;
-		panel.transform.localPosition = Vector3.zero;
-		panel.transform.localScale = Vector3.one;
+		GameObject panel = Scenes.Node(_panel, _table.transform.parent, Vector3.zero);
 		panel.AddComponent<UIPanel>().clipping = UIDrawCall.Clipping.SoftClip;
 		panel.AddComponent<UIDraggablePanel>();
 		_table.transform.parent = panel.transform;

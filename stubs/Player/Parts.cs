@@ -114,11 +114,8 @@ public static class Parts
 		if (!_make)
 			throw new ArgumentException("no object " + _path);
 		int slash = _path.LastIndexOf('/');
-		go = new GameObject(_path.Substring(slash + 1));
-		go.transform.parent = slash > 0 ? Place(_path.Substring(0, slash), true).transform : slash < 0 && Boot.root != null ? Boot.root.transform : null;
-		go.transform.localPosition = Vector3.zero;
-		go.transform.localScale = Vector3.one;
-		return go;
+		Transform parent = slash > 0 ? Place(_path.Substring(0, slash), true).transform : slash < 0 && Boot.root != null ? Boot.root.transform : null;
+		return Scenes.Node(_path.Substring(slash + 1), parent, Vector3.zero);
 	}
 
 	/// <summary>A public field or property set from its text: a number, bool, word or enum name; numbers with

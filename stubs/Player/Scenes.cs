@@ -135,10 +135,15 @@ public static class Scenes
 
 	internal static GameObject Node(string _name, Transform _parent, Vector3 _localPosition)
 	{
+		return Node(_name, _parent, _localPosition, Vector3.one);
+	}
+
+	internal static GameObject Node(string _name, Transform _parent, Vector3 _localPosition, Vector3 _scale)
+	{
 		GameObject go = new GameObject(_name);
 		go.transform.parent = _parent;
 		go.transform.localPosition = _localPosition;
-		go.transform.localScale = Vector3.one;
+		go.transform.localScale = _scale;
 		return go;
 	}
 }

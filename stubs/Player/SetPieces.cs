@@ -183,10 +183,7 @@ public static class SetPieces
 
 	static GameObject Piece(string _name, Transform _parent, Vector3 _localPosition, Vector3 _scale, string _texture)
 	{
-		GameObject go = new GameObject(_name);
-		go.transform.parent = _parent;
-		go.transform.localPosition = _localPosition;
-		go.transform.localScale = _scale;
+		GameObject go = Scenes.Node(_name, _parent, _localPosition, _scale);
 		if (_texture != null)
 			go.AddComponent<MeshRenderer>().material = Look(_texture);
 		return go;
