@@ -53,13 +53,7 @@ public class ArcadeTests
 		arcade.SendMessage("loadManager");
 		EngineLoop.RunFrames(2);
 		if (_marbles.Length > 0)
-		{
-			Transform statics = GameObject.Find("Terrain/StaticBilles").transform;
-			while (statics.childCount > 0)
-				Object.DestroyImmediate(statics.GetChild(0).gameObject);
-			foreach ((string name, float x, float z, float diametre) in _marbles)
-				Scenes.Marble(statics, name, new Vector3(x, 0, z), diametre, false);
-		}
+			Play.Marbles(_marbles);
 		arcade.SendMessage("initController");
 		arcade.SendMessage("resetBubbles");
 		arcade.SendMessage("showCanon");

@@ -8,20 +8,21 @@ static class Play
 	public static GameControllerArcade Launcher(params (string name, float x, float z)[] _marbles)
 	{
 		EngineLoop.Reset();
-		Scenes.Shared();
-		Scenes.Level("launcher");
+		Scenes.Launcher();
 		if (_marbles.Length > 0)
-		{
-			Transform statics = GameObject.Find("Terrain/StaticBilles").transform;
-			while (statics.childCount > 0)
-				Object.DestroyImmediate(statics.GetChild(0).gameObject);
-			foreach ((string name, float x, float z) in _marbles)
-				Scenes.Marble(statics, name, new Vector3(x, 0, z), 4, false);
-		}
-		Scenes.Sounds();
-		Launcher launcher = new GameObject("Launcher").AddComponent<Launcher>();
+			Marbles(System.Array.ConvertAll(_marbles, m => (m.name, m.x, m.z, 4f)));
 		EngineLoop.RunFrame();
-		return Field<GameControllerArcade>(launcher, "__gameController");
+		return Field<GameControllerArcade>(GameObject.Find("/Launcher").GetComponent<Launcher>(), "__gameController");
+	}
+
+	/// <summary>Marbles that replace the level's own static marbles, before the game reads them.</summary>
+	public static void Marbles(params (string name, float x, float z, float diametre)[] _marbles)
+	{
+		Transform statics = GameObject.Find("Terrain/StaticBilles").transform;
+		while (statics.childCount > 0)
+			Object.DestroyImmediate(statics.GetChild(0).gameObject);
+		foreach ((string name, float x, float z, float diametre) in _marbles)
+			Scenes.Marble(statics, name, new Vector3(x, 0, z), diametre, false);
 	}
 
 	/// <summary>A new start of the game on the boot scene, up to the main FSM's boot: a new process
