@@ -12,13 +12,13 @@ namespace UnityEngine
         public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
         internal TextAsset(byte[] data) { this.data = data; name = ""; }
 
-        public string text
+        public string text { get { return Decode(data); } }
+
+        // UTF-8, without a leading byte-order mark.
+        internal static string Decode(byte[] data)
         {
-            get
-            {
-                string s = Encoding.UTF8.GetString(data);
-                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
-            }
+            string s = Encoding.UTF8.GetString(data);
+            return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
         }
 
         public byte[] bytes { get { return (byte[])data.Clone(); } }

@@ -37,9 +37,9 @@ namespace UnityEngine
         }
 
         readonly string url;
-        volatile bool done;
-        volatile byte[] data = new byte[0];
-        volatile string failure;
+        bool done;
+        byte[] data = new byte[0];
+        string failure;
 
         // The request runs to its end at once, as if the network answered within the frame, so runs repeat
         // exactly; a coroutine that yields this goes on at its next step.
@@ -87,14 +87,7 @@ namespace UnityEngine
 
         public byte[] bytes { get { return data; } }
 
-        public string text
-        {
-            get
-            {
-                string s = Encoding.UTF8.GetString(data);
-                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
-            }
-        }
+        public string text { get { return TextAsset.Decode(data); } }
 
         // A texture sized from the downloaded PNG/JPEG header (8x8 when the bytes are no image), named after the file.
         public Texture2D texture

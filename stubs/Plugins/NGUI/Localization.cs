@@ -60,7 +60,7 @@ public class Localization : MonoBehaviour
     }
 }
 
-// Sets the label (or sprite name) on its object to the localized text of `key`, on Start, on each later
+// Sets the label on its object to the localized text of `key`, on Start, on each later
 // enable and when Localize() is called.
 [RequireComponent(typeof(UILabel))]
 public class UILocalize : MonoBehaviour
@@ -74,10 +74,6 @@ public class UILocalize : MonoBehaviour
     public void Localize()
     {
         if (string.IsNullOrEmpty(key)) return;
-        string value = Localization.instance.Get(key);
-        UILabel label = GetComponent<UILabel>();
-        UISprite sprite = GetComponent<UISprite>();
-        if (label != null) label.text = value;
-        else if (sprite != null) sprite.spriteName = value;
+        GetComponent<UILabel>().text = Localization.instance.Get(key);
     }
 }
