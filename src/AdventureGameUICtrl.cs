@@ -129,6 +129,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 	/// </summary>
 	protected void restart() {
 		GameUICtrl.Engine.reinit();
+		__currentLevelState = -1;
 		__endOfGame = false;
 		getFSM().SendEvent("restart");
 	}

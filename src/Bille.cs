@@ -72,7 +72,7 @@ public class Bille : VirtualBille
 	
 	public override void setNumber( int _value)
 	{
-		// The value passed in is not stored; only the current number is redrawn.
+		base.setNumber( _value);
 		updateChiffreDisplay();
 	}
 	

@@ -11,11 +11,12 @@ public class EffectsManager
 	}
 	
 	/// <summary>
-	/// Callbacks run for effects still in progress too, before the list is cleared.
+	/// Callbacks run for effects still in progress too, before the list is cleared. Iterates a copy
+	/// so callbacks can add new effects during the loop.
 	/// </summary>
 	public void reinit()
 	{
-		foreach(CurrentEffect c in __currentEffects)
+		foreach(CurrentEffect c in new List<CurrentEffect>(__currentEffects))
 		{
 			c.finishEffect();
 		}

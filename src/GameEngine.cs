@@ -352,7 +352,7 @@ public class GameEngine
 						bord.transform.position = __movingBille.getGameObject().transform.position;
 						bord.transform.localScale = __movingBille.getGameObject().transform.localScale;
 						bord.name = "Bord_"+Time.time;
-						GameObject fadeBord = GameObject.Find(bord.name + "/bille");
+						GameObject fadeBord = bord.transform.FindChild("bille").gameObject;
 						Material[] mats = fadeBord.renderer.materials;
 						mats[0].color = __movingBille.getTextureObject().renderer.materials[0].color;
 						fadeBord.renderer.materials = mats;
@@ -864,7 +864,7 @@ public class GameEngine
 			bord.transform.position = __movingBille.getGameObject().transform.position;
 			bord.transform.localScale = __movingBille.getGameObject().transform.localScale;
 			bord.name = "Bord_"+Time.time;
-			GameObject fadeBord = GameObject.Find(bord.name + "/bille");
+			GameObject fadeBord = bord.transform.FindChild("bille").gameObject;
 			Material[] mats = fadeBord.renderer.materials;
 			mats[0].color = __movingBille.getTextureObject().renderer.materials[0].color;
 			fadeBord.renderer.materials = mats;
@@ -1050,7 +1050,7 @@ public class GameEngine
 			bord.transform.position = _b.getGameObject().transform.position;
 			bord.transform.localScale = _b.getGameObject().transform.localScale;
 			bord.name = "Bord_"+Time.time;
-			GameObject fadeBord = GameObject.Find(bord.name + "/bille");
+			GameObject fadeBord = bord.transform.FindChild("bille").gameObject;
 			Material[] mats = fadeBord.renderer.materials;
 			mats[0].color = _b.getTextureObject().renderer.materials[0].color;
 			fadeBord.renderer.materials = mats;
@@ -1289,7 +1289,7 @@ public class GameEngine
 				end2 = false;
 				while(!end2)
 				{
-					if(Physics.CheckCapsule(pos3-Vector3.up*5.0f,pos3+Vector3.up*5.0f,diametre,layerMask))
+					if(Physics.CheckCapsule(pos3-Vector3.up*5.0f,pos3+Vector3.up*5.0f,diametre*0.5f,layerMask))
 					{
 						end2 = true;
 					}
@@ -1327,7 +1327,7 @@ public class GameEngine
 			it++;
 		}
 		
-		if(it < nbIt)
+		if(!Physics.CheckCapsule(bonusPos,bonusPos,diametre*0.5f-0.1f,layerMask))
 		{
 			GameObject go = (GameObject)GameObject.Instantiate(TypeBillesInfos.GetBonusPattern());
 			go.name = _name;

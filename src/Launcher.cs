@@ -56,9 +56,8 @@ public class Launcher : MonoBehaviour
 		__gameController.manageInput();
 		if (Input.GetKeyDown(KeyCode.S))
 			((GameControllerArcade)__gameController).addBonus("Bonus" + Time.time, 0);
-		// This cast to GameControllerMulti throws InvalidCastException, because the controller is
-		// created as GameControllerArcade.
-		if (Input.GetKeyDown(KeyCode.G))
+		// Only a GameControllerMulti has a replay state; the launcher's arcade controller has none.
+		if (Input.GetKeyDown(KeyCode.G) && __gameController is GameControllerMulti)
 			((GameControllerMulti)__gameController).toReplayState();
 	}
 

@@ -16,7 +16,7 @@ public class Pacmanbonus : MonoBehaviour {
 		renderer.enabled = false;
 		SoundsManager.instance.playSound(soundsDestroy, 0);
 		// Kept 0.2 s after hiding so the destroy sound is not tied to a vanished object.
-		Timer.Create(0.2f, destroy, true);
+		Timer.Create(0.2f, destroy, true).autoDestroy = true;
 		collider.enabled = false;
 	}
 

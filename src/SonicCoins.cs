@@ -15,7 +15,7 @@ public class SonicCoins : MonoBehaviour {
 		this.tag = "destroyed";
 		renderer.enabled = false;
 		SoundsManager.instance.playSound(soundsDestroy, 0);
-		Timer.Create(0.2f, destroy, true);
+		Timer.Create(0.2f, destroy, true).autoDestroy = true;
 		collider.enabled = false;
 	}
 	

@@ -15,7 +15,7 @@ public class SpaceInvaders : MonoBehaviour {
 		// Switches to the second material as the hit look; the object needs at least two
 		// materials.
 		renderer.material = renderer.materials[1];
-		Timer.Create(0.2f, destroy, true);
+		Timer.Create(0.2f, destroy, true).autoDestroy = true;
 		SoundsManager.instance.playSound(soundsDestroy, 0);
 	}
 	

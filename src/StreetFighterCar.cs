@@ -52,7 +52,7 @@ public class StreetFighterCar : MonoBehaviour {
 				NGUITools.SetActive(water2, true);
 			}
 			// Throw the debrits
-			int nb = Random.Range(4,5);
+			int nb = Random.Range(4,6);
 			for(int i = 0; i < nb; i ++){
 				throwObjects(debrits[Random.Range(0,debrits.Length)]);
 			}

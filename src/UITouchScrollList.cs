@@ -47,7 +47,7 @@ public class UITouchScrollList : IgnoreTimeScale{
 		else if(_id < 0) _idFinal = 0;
 		Hashtable options = new Hashtable();
 		options.Add("islocal", true);
-		options.Add("x", -__anchorX[_idFinal]);
+		options.Add("x", __absoluteX - __anchorX[_idFinal]);
 		options.Add("time", repositionTime);
 		options.Add("easetype", tweenType);
 		iTween.MoveTo(target, options);

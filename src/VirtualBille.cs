@@ -78,7 +78,7 @@ public class VirtualBille
 	{
 		__number--;
 		
-		if(__number > 0)	// Joue le son que si on décrémente pas une bille déjà disparue
+		if(__number >= 0)	// Joue le son que si on décrémente pas une bille déjà disparue
 		{
 			SoundsManager.instance.playSound(SoundsManager.SOUNDS_BUBBLE_HIT);
 		}

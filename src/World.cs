@@ -80,7 +80,7 @@ public class World {
 	public string ToString(){
 		string result = __name + " : \n";
 		foreach(Level level in __levels){
-			result += level.ToString() + "\n";
+			result += level + "\n";
 		}
 		
 		return result;

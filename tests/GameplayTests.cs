@@ -39,6 +39,10 @@ public class GameplayTests
 		Assert.Equal(1, Marble("Bille_classic3_1_2").getNumber());
 		Assert.Equal("chiffre_1_64", GameObject.Find("/Bille_classic3_1_2/bille").renderer.materials[2].mainTexture.name);
 		Assert.True(GameEngine.GetInstance().getMovingBilleSpeed().z < 0);
+		// The number that a two-player replay's result gives is kept and shown.
+		Marble("Bille_classic3_1_2").copyFrom(new VirtualBille("result", 4, 0.5f, 20, 3, 3, TypeBille.CLASSIQUE_3));
+		Assert.Equal(3, Marble("Bille_classic3_1_2").getNumber());
+		Assert.Equal("chiffre_3_64", GameObject.Find("/Bille_classic3_1_2/bille").renderer.materials[2].mainTexture.name);
 
 		EngineLoop.RunFrames(60);
 		Assert.Equal(2, controller.getNbVies());
@@ -106,6 +110,17 @@ public class GameplayTests
 		EngineLoop.RunFrames(30);
 		Assert.Equal(3, controller.getProgress());
 		Assert.Equal("arcade_level_2", manager.getCurrentLevel().getSceneName());
+	}
+
+	[Fact]
+	public void AResetFinishesEveryEffectEvenWhenACallbackAddsOne()
+	{
+		EffectsManager effects = new EffectsManager();
+		int calls = 0;
+		effects.addEffect(new Effect(null, null), 1, e => { calls++; effects.addEffect(new Effect(null, null), 1, f => calls += 10); });
+		effects.reinit();
+		effects.update(Time.time + 2);
+		Assert.Equal(1, calls);
 	}
 
 	[Fact]

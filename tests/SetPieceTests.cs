@@ -92,7 +92,7 @@ public class SetPieceTests
 		Assert.True(Played("car_hit"));
 		Assert.Equal("car_1", script.carrosserie.renderer.material.mainTexture.name);
 		StreetFighterDebrit[] debris = car.GetComponentsInChildren<StreetFighterDebrit>();
-		Assert.Equal(4, debris.Length);
+		Assert.Equal(5, debris.Length);
 		EngineLoop.RunFrames(36);
 		Assert.All(debris, d => Assert.True(d == null));
 

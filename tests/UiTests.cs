@@ -95,6 +95,8 @@ public class UiTests
 		list.SetActive(false);
 		UITouchScrollList scroll = list.AddComponent<UITouchScrollList>();
 		Transform target = Node("target", list.transform).transform;
+		// The list starts offset: each block snaps at that offset.
+		target.localPosition = new Vector3(50, 0, 0);
 		scroll.target = target.gameObject;
 		scroll.overallWidth = 300;
 		scroll.blocWidth = 100;
@@ -109,7 +111,7 @@ public class UiTests
 			EngineLoop.RunFrames(10);
 			xs.Add(target.localPosition.x);
 		}
-		Assert.Equal(new[] { 0f, -100f, -100f, 0f, -200f }, xs);
+		Assert.Equal(new[] { 50f, -50f, -50f, 50f, -150f }, xs);
 	}
 
 	/// <summary>A row of the games list as its prefab holds it: it drags the panel above it, and its touch
