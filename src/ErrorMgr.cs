@@ -15,8 +15,11 @@ public class ErrorMgr : MonoBehaviour {
     public static void Show(string _message) {
         if (instance == null) {
             // The lookup depends on Start having renamed the object, so Show called before any
-            // Start finds nothing under that name.
-            instance = GameObject.Find("Error_mgr").GetComponent<ErrorMgr>();
+            // Start, or with no manager in the scene, finds nothing and only logs the error.
+            GameObject mgr = GameObject.Find("Error_mgr");
+            if (mgr != null) {
+                instance = mgr.GetComponent<ErrorMgr>();
+            }
         }
 
         if (instance != null) {

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -150,9 +151,9 @@ public class GameController
 			for (int i = 0; i < childNodes.Count; i++) {
 				attributes = childNodes.Item(i).Attributes;
 				string name = attributes.GetNamedItem("name").InnerText;
-				float x = float.Parse(attributes.GetNamedItem("x").InnerText);
-				float z = float.Parse(attributes.GetNamedItem("z").InnerText);
-				float diametre = float.Parse(attributes.GetNamedItem("diametre").InnerText);
+				float x = float.Parse(attributes.GetNamedItem("x").InnerText, CultureInfo.InvariantCulture);
+				float z = float.Parse(attributes.GetNamedItem("z").InnerText, CultureInfo.InvariantCulture);
+				float diametre = float.Parse(attributes.GetNamedItem("diametre").InnerText, CultureInfo.InvariantCulture);
 				int num = int.Parse(attributes.GetNamedItem("num").InnerText);
 
 				// Every loaded bubble becomes CLASSIQUE_3 with initial number 3 and is stopped
@@ -173,7 +174,7 @@ public class GameController
 		xml += "<level nb_coups='"+__gameEngine.getNumBille()+"' >";
 
 		foreach (Bille bille in __gameEngine.getBilles().Values) {
-			xml += "<bubble name='"+bille.getName()+"' x='" + bille.getX() + "' z='" + bille.getZ() + "' diametre='" + bille.getDiametre() + "' num='" + bille.getNumber() + "' type='basic' initial_num='3' />";
+			xml += "<bubble name='"+bille.getName()+"' x='" + bille.getX().ToString(CultureInfo.InvariantCulture) + "' z='" + bille.getZ().ToString(CultureInfo.InvariantCulture) + "' diametre='" + bille.getDiametre().ToString(CultureInfo.InvariantCulture) + "' num='" + bille.getNumber() + "' type='basic' initial_num='3' />";
 		}
 
 		xml += "</level>";
@@ -245,9 +246,9 @@ public class GameController
 		for (int i = 0; i < childNodes.Count; i++) {
 			attributes = childNodes.Item(i).Attributes;
 			string name = attributes.GetNamedItem("name").InnerText;
-			float x = float.Parse(attributes.GetNamedItem("x").InnerText);
-			float z = float.Parse(attributes.GetNamedItem("z").InnerText);
-			float diametre = float.Parse(attributes.GetNamedItem("diametre").InnerText);
+			float x = float.Parse(attributes.GetNamedItem("x").InnerText, CultureInfo.InvariantCulture);
+			float z = float.Parse(attributes.GetNamedItem("z").InnerText, CultureInfo.InvariantCulture);
+			float diametre = float.Parse(attributes.GetNamedItem("diametre").InnerText, CultureInfo.InvariantCulture);
 			int num = int.Parse(attributes.GetNamedItem("num").InnerText);
 			TypeBille type = TypeBille.CLASSIQUE_3;	// On pose la valeur de base
 			

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -432,7 +433,7 @@ public class GameControllerMulti : GameController
 			xml += __levelToXML;
 			
 			//last result
-			xml += "<launch canon='" + __gameEngine.getCanonRot() + "' name='" + __gameEngine.getLastBilleName() + "'>";
+			xml += "<launch canon='" + __gameEngine.getCanonRot().ToString(CultureInfo.InvariantCulture) + "' name='" + __gameEngine.getLastBilleName() + "'>";
 			xml += "<result>";
 			xml += saveLevelToXML();
 			xml += "</result>";
@@ -595,7 +596,7 @@ public class GameControllerMulti : GameController
 		
 		string xml = string.Empty;
 		xml += __levelToXML;
-		xml += "<launch canon='" + __gameEngine.getCanonRot() + "' name='" + __gameEngine.getLastBilleName() + "'>";
+		xml += "<launch canon='" + __gameEngine.getCanonRot().ToString(CultureInfo.InvariantCulture) + "' name='" + __gameEngine.getLastBilleName() + "'>";
 		xml += "<result>";
 		xml += saveLevelToXML();
 		xml += "</result>";
@@ -788,9 +789,7 @@ public class GameControllerMulti : GameController
 		XmlNode root = xml.DocumentElement;
 		XmlAttributeCollection attribute = root.Attributes;
 		
-		// float.Parse uses the current culture, so a decimal comma locale would parse the saved
-		// angle differently.
-		float canonRotation = float.Parse(attribute.GetNamedItem("canon").InnerText);
+		float canonRotation = float.Parse(attribute.GetNamedItem("canon").InnerText, CultureInfo.InvariantCulture);
 		string billeName = attribute.GetNamedItem("name").InnerText;
 		
 		if(__isFaceToFace)
@@ -927,13 +926,12 @@ public class GameControllerMulti : GameController
 	
 	/// <summary>
 	/// Rebuilds the waiting state from __currentThrow, the last game XML received, without a server
-	/// call. It always ends in the waiting state, showing the result level.
+	/// call. It always ends in the waiting state, showing the result level, unless no game XML was
+	/// received yet (a new game), which leaves everything as it is.
 	/// </summary>
 	public override void alerteGenerale()
 	{
 		Debug.Log("/!\\ /!\\ /!\\   Alerte générale   /!\\ /!\\ /!\\");
-		
-		__gameFirstLaunch = false;
 		
 		string result = __currentThrow;
 		
@@ -943,6 +941,12 @@ public class GameControllerMulti : GameController
 		
 		XmlNode root = xml.DocumentElement;
 		XmlAttributeCollection attribute = root.Attributes;
+		
+		// A new game still holds the test XML, which names no players.
+		if(attribute.GetNamedItem("id_player_1") == null)
+			return;
+		
+		__gameFirstLaunch = false;
 		
 		__playersId = new int[2];
 		__playersId[0] = int.Parse(attribute.GetNamedItem("id_player_1").InnerText);

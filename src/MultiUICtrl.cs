@@ -950,7 +950,7 @@ public class MultiUICtrl : GameUICtrl
         bool playing = alreadyPlayingAgainst (_id);
         if (!playing) {
             showLoading ();
-            HTTPManager.getInstance ().doGet ("http://www.game-services.example/bubbledozer/services/get_user_id.php?identifier=" + _id, HTTPManager.HTTPReturnType.TEXT, parseFriendInfos);
+            HTTPManager.getInstance ().doGet ("http://www.game-services.example/bubbledozer/services/get_user_id.php?identifier=" + WWW.EscapeURL (_id), HTTPManager.HTTPReturnType.TEXT, parseFriendInfos);
         } else {
             ErrorMgr.Show ("error_already_opp");
         }

@@ -59,6 +59,7 @@ public class PopupEndOfRoundUICtrl : PopupStandardUICtrl
 		}
 		else
 		{
+			NGUITools.SetActive( messageInput.gameObject, true);
 			NGUITools.SetActive( messageLabel.gameObject, false);
 			NGUITools.SetActive( messagePhoto.gameObject, false);
 			NGUITools.SetActive( shareButton.gameObject, false);
@@ -103,7 +104,7 @@ public class PopupEndOfRoundUICtrl : PopupStandardUICtrl
 	
 	protected void endSendMessage( object _object)
 	{
-		// Unlike the other end pop-ups, the loading indicator is not hidden here.
+		multiUICtrl.hideLoading();
 		getFSM().SendEvent( "next");
 	}
 }

@@ -76,7 +76,7 @@ public class ScoreloopManager : MonoBehaviour
 	{
 		Debug.Log("LOGIN : " + _infos);
 		__connecting = false;
-		string[] tabInfos = _infos.Split(new string[]{"/:@:/"}, System.StringSplitOptions.RemoveEmptyEntries); 
+		string[] tabInfos = _infos.Split(new string[]{"/:@:/"}, System.StringSplitOptions.None); 
 		string identifier = tabInfos[0];
 		string nickname = tabInfos[1];
 		string imgFacebook = tabInfos[2];
@@ -351,11 +351,8 @@ public class ScoreloopManager : MonoBehaviour
 
 	public void showLoading()
 	{
-		if(loading.activeInHierarchy)
-		{
-			NGUITools.SetActive(loading, true);
-			loading.SendMessage("OnActivate", true);
-		}
+		NGUITools.SetActive(loading, true);
+		loading.SendMessage("OnActivate", true);
 	}
 
 	

@@ -28,6 +28,7 @@ public class SecurityManager
 
 	static public void SetPushSettings(int _idUser, int _isAndroid, string _pushId, System.Action<object> _cb)
 	{	
+		_pushId = WWW.EscapeURL(_pushId);
 		string checksum = Md5Sum(_idUser+KeyUtraSecure1+_isAndroid+KeyUtraSecure2+_pushId+KeyUtraSecure3);
 		string url = "http://www.gameservice.example/bubbledozer/services/set_push_settings.php?id="+_idUser+"&is_android="+_isAndroid+"&push_id="+_pushId+"&k="+checksum;
 		
@@ -36,6 +37,9 @@ public class SecurityManager
 
 	static public void NewUser(string _identifier, string _nickname, int _isAndroid, string _pushId, string _imgUrl, System.Action<object> _cb)
 	{
+		// Each value goes into the URL escaped (the caller escapes the nickname), and the checksum covers it as sent.
+		_identifier = WWW.EscapeURL(_identifier);
+		_pushId = WWW.EscapeURL(_pushId);
 		string checksum = Md5Sum(_identifier+KeyUtraSecure1+_isAndroid+_nickname+KeyUtraSecure2+_pushId+KeyUtraSecure3);
 		string url = "http://www.gameservice.example/bubbledozer/services/new_user.php?identifier=" + _identifier + "&nickname=" + _nickname + "&is_android=" + _isAndroid + "&push_id=" + _pushId + "&k=" + checksum +"&imgUrl=" + WWW.EscapeURL (_imgUrl);
 

@@ -23,5 +23,7 @@ public class LauncherTests
 
 		EngineLoop.RunFrames(20);
 		Assert.True(marble.transform.position.z > start.z + 5f);
+		// The launcher's scene has no error manager: an error is only logged.
+		ErrorMgr.Show("error_network");
 	}
 }

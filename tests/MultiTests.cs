@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -53,6 +54,8 @@ public class MultiTests : IDisposable
 		Environment.SetEnvironmentVariable("PLAYER_IDENTITY", _name == null ? null : _name.ToLowerInvariant());
 		Environment.SetEnvironmentVariable("PLAYER_NAME", _name);
 		Environment.SetEnvironmentVariable("PLAYER_FRIENDS", _friends);
+		// Alice's device writes decimals with a comma.
+		CultureInfo.CurrentCulture = new CultureInfo(_name == "Alice" ? "fr-FR" : "");
 		typeof(UserTextureHolder).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		PlayerPrefs.DeleteAll();
 		PlayerPrefs.SetString("Multi", "1");
@@ -181,6 +184,7 @@ public class MultiTests : IDisposable
 		Screen("PopupEndOfRound/messageInput").SendMessage("OnInput", "well played");
 		Screen("PopupEndOfRound").SendMessage("sendMessage");
 		EngineLoop.RunFrames(2);
+		Assert.False(Field<GameObject>("loading").activeSelf);
 		PlayOn();
 		Throw(55);
 	}
@@ -212,6 +216,8 @@ public class MultiTests : IDisposable
 		Assert.Equal("0", PlayerPrefs.GetString("music"));
 		Assert.False(Play.Field<bool>(SoundsManager.instance, "__musicEnable"));
 		Assert.StartsWith("GET set_user_public id=17 accept_challenges=0", Request("GET set_user_public"));
+		config.SendMessage("openAccount");
+		Assert.True(Screen("Main/loading").activeSelf);
 
 		SignIn("Alice");
 		Assert.Equal("18", ScoreloopManager.getInstance().getPlayerId());
@@ -223,6 +229,12 @@ public class MultiTests : IDisposable
 		multi.SendMessage("getOpponentPublic");
 		EngineLoop.RunFrames(2);
 		Assert.Equal("Panda", Field<string>("__opponentName"));
+		// A name with a space (the identity follows it), then an account without a picture.
+		SignIn("Ann Lee");
+		Assert.Equal("19", ScoreloopManager.getInstance().getPlayerId());
+		GameObject.Find("ScoreloopManager").SendMessage("loginBack", "carl/:@:/Carl/:@:/" + "/:@:/0/:@:/0");
+		EngineLoop.RunFrames(2);
+		Assert.Equal("20", ScoreloopManager.getInstance().getPlayerId());
 
 		SignIn(null);
 		Assert.False(ScoreloopManager.getInstance().isConnected());
@@ -241,6 +253,10 @@ public class MultiTests : IDisposable
 		EngineLoop.RunFrames(2);
 		multi.SendMessage("setLevelId", "3");
 		LoadAndPlay();
+		// A new game has no game XML to rebuild from (its alert line is left out of the log).
+		Console.SetOut(TextWriter.Null);
+		Field<GameControllerMulti>("__castedController").alerteGenerale();
+		Console.SetOut(log);
 		Throw(55);
 		Assert.StartsWith("POST new_game player1=17 player2=18 namePlayer1=Bob namePlayer2=Alice playing=17 scene=3 isFaceToFace=1 isFriendGame=0", Request("POST new_game"));
 		Assert.Equal(1, Field<GameControllerMulti>("__castedController").getGameId());
@@ -296,6 +312,7 @@ public class MultiTests : IDisposable
 		// Alice's canon turned to her angle, her throw gave the board that she saved, the message shows.
 		Assert.Equal(new[] { "play_replay", "back", "show_message" }, Events());
 		Assert.Equal(44.8f, GameObject.Find("Terrain/Canons/P2/PtCanon/Canon").transform.localEulerAngles.y, 1);
+		Assert.Equal(11.2f, GameObject.Find("/Bille_1").transform.position.x, 1);
 		Assert.Equal("your turn", Text("PopupShowMessage/messageLabel"));
 		Assert.Equal("BOB - 0\nALICE - 0", Text("Multi/gameScore"));
 		Assert.Equal("BOB's turn", Text("Multi/playerTurn"));
@@ -339,6 +356,11 @@ public class MultiTests : IDisposable
 		Assert.Equal("Round won!", Text("PopupEndOfRound/title"));
 		Assert.Equal("[78ce24]BOB - 1[2d94ce]\nALICE - 0", Text("PopupEndOfRound/score"));
 		Assert.Equal("well played", Text("PopupEndOfRound/messageLabel"));
+		// The won round hides the message input; a round lost later shows it again.
+		Screen("PopupEndOfRound").SendMessage("updateContent");
+		Screen("PopupEndOfRound").GetComponent<PopupEndOfRoundUICtrl>().setContent(false, "", "Alice");
+		Screen("PopupEndOfRound").SendMessage("updateContent");
+		Assert.True(Screen("PopupEndOfRound/messageInput").activeSelf);
 		multi.SendMessage("loadNextRound");
 		PlayOn();
 		Assert.Equal(new[] { "play_replay", "back" }, Events());
