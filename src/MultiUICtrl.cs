@@ -707,7 +707,7 @@ public class MultiUICtrl : GameUICtrl
     {
         string res = string.Empty;
         TimeSpan tsOffset = DateTime.Now - _date;
-        res = tsOffset.Days + "-" + tsOffset.Hours + "-" + tsOffset.Minutes + "-" + tsOffset.Seconds;
+        res = tsOffset.Days.ToString ("D4") + "-" + tsOffset.Hours.ToString ("D2") + "-" + tsOffset.Minutes.ToString ("D2") + "-" + tsOffset.Seconds.ToString ("D2");
         
         
         return res;
@@ -769,9 +769,8 @@ public class MultiUICtrl : GameUICtrl
                     __friendsGo.Add (user.identifier, friend);
 
                 }
-                
+                userIds.Add (user.identifier);
             }   
-            userIds.Add (user.identifier);
         }
 
         List<string> friendIds = new List<string> (__friendsGo.Keys);

@@ -58,6 +58,7 @@ public class UserTextureHolder
 		{
 			_texture.Compress(false);	// optional: might be better to NOT compress gui's textures ?
 			__textures[_id] = _texture;
+			result = true;
 		}
 		
 		return result;
