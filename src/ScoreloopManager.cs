@@ -351,14 +351,17 @@ public class ScoreloopManager : MonoBehaviour
 
 	public void showLoading()
 	{
-		NGUITools.SetActive(loading, true);
-		loading.SendMessage("OnActivate", true);
+		if(!loading.activeInHierarchy)
+		{
+			NGUITools.SetActive(loading, true);
+			loading.SendMessage("OnActivate", true);
+		}
 	}
 
 	
 	public void hideLoading()
 	{
-		if(loading.activeInHierarchy)
+		if(!loading.activeInHierarchy)
 			loading.SendMessage("OnActivate", false);
 	}
 
