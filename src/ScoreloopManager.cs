@@ -361,7 +361,7 @@ public class ScoreloopManager : MonoBehaviour
 	
 	public void hideLoading()
 	{
-		if(!loading.activeInHierarchy)
+		if(loading.activeInHierarchy)
 			loading.SendMessage("OnActivate", false);
 	}
 

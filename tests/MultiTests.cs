@@ -218,6 +218,9 @@ public class MultiTests : IDisposable
 		Assert.StartsWith("GET set_user_public id=17 accept_challenges=0", Request("GET set_user_public"));
 		config.SendMessage("openAccount");
 		Assert.True(Screen("Main/loading").activeSelf);
+		GameObject.Find("ScoreloopManager").SendMessage("hideLoading");
+		EngineLoop.RunFrames(60);
+		Assert.False(Screen("Main/loading").activeSelf);
 
 		SignIn("Alice");
 		Assert.Equal("18", ScoreloopManager.getInstance().getPlayerId());
