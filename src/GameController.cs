@@ -87,26 +87,26 @@ public class GameController
 
 	public virtual void billeStop(Bille _bille) {
 		if (_bille.getType() == TypeBille.BOMBE) {
-			SoundsManager.instance.playSound(4, 0f);
+			SoundsManager.instance.playSound(SoundsManager.SOUNDS_BOMBE_EXPLODE, 0f);
 		}
 	}
 		
 
 	public virtual void billeDestroyed(Bille _bille) {
 		if (_bille.getType() == TypeBille.RETARDEMENT) {
-			SoundsManager.instance.playSound(5, 0f);
+			SoundsManager.instance.playSound(SoundsManager.SOUNDS_BULLE_RETARDEMENT, 0f);
 		} else {
-			SoundsManager.instance.playSound(3, 0f);
+			SoundsManager.instance.playSound(SoundsManager.SOUNDS_BUBBLE_EXPLODE, 0f);
 		}
 	}
 
 	public virtual void billeThrow() {		
-		SoundsManager.instance.playSound(0, 0f);
+		SoundsManager.instance.playSound(SoundsManager.SOUNDS_BUBBLE_THROWN, 0f);
 	}
 	
 
 	public virtual void death() {
-		SoundsManager.instance.playSound(8, 0f);
+		SoundsManager.instance.playSound(SoundsManager.SOUNDS_DEATH, 0f);
 	}
 
 	protected virtual void initCanon() {

@@ -470,7 +470,7 @@ public class GameEngine
 						// the same rate of 100 diameter units per second.
 						__effectsManager.addEffect(se,0.01f*diametreMax,billeStopAfterEffect);
 						
-						SoundsManager.instance.playSound(1);
+						SoundsManager.instance.playSound(SoundsManager.SOUNDS_BUBBLE_GROW);
 					}
                 }
                 

@@ -228,7 +228,7 @@ public abstract class GameUICtrl : UIController {
 
 	public void playMusic()
 	{
-		SoundsManager.instance.playMusic(1, false);
+		SoundsManager.instance.playMusic(SoundsManager.MUSIC_GAME, false);
 	}
 	
 	public void stopMusic()
