@@ -384,7 +384,7 @@ public class GameEngine
 						__effectsManager.addEffect(cE,0.3f);
 						
 						// ATTENTE DE LA PROPAGATION DE LA VAGUE
-						List<Bille> touched = getTouchedBilles(__movingBille.getPosition(),12);
+						List<Bille> touched = getTouchedBilles(__movingBille.getPosition(),Constants.BOMB_RADIUS);
 						
 						// PRECALCUL DES TEMPS POUR DIMINUTION ETAGEES
 						float[] precalcul = new float[21];
@@ -403,7 +403,7 @@ public class GameEngine
 							// example, dist 6 gives 0.5, index 10 and a wait of EaseOut(0.5)*0.5
 							// s.
 							float dist = (b.getPosition() - __movingBille.getPosition()).magnitude - b.getRadius();
-							float distPourcent = dist / 12f;
+							float distPourcent = dist / Constants.BOMB_RADIUS;
 							int pcm = (int)(distPourcent * 20);
 							float diminuTime = precalcul[pcm];
 							float waitttt = (float)(diminuTime * 0.5f);
@@ -434,10 +434,9 @@ public class GameEngine
 	            		{
 							BonusDestruction destruct = __bonusEnd[nom];
 							GameObject bonusGameo = destruct.bonusObject;
-							// 2.1805 is the bonus radius (preCalculateBonus uses twice it as the
-							// bonus diameter), so d is the distance from the marble centre to the
-							// bonus edge.
-							float d = ((bonusGameo.transform.position - __movingBille.getPosition()).magnitude) - 2.1805f;
+							// Half of BONUS_SIZE is the bonus radius, so d is the distance from the
+							// marble centre to the bonus edge.
+							float d = ((bonusGameo.transform.position - __movingBille.getPosition()).magnitude) - Constants.BONUS_SIZE*0.5f;
 							
 							if(d <= diametreMax*0.5f)
 							{
@@ -542,7 +541,7 @@ public class GameEngine
 	            	float x = __canon.getExtremiteCanon().x;
 					float z = __canon.getExtremiteCanon().z;
 					// Every launch path uses a speed of 30 along the cannon direction.
-					Vector3 initSpeed = __canon.getDirection() * 30;
+					Vector3 initSpeed = __canon.getDirection() * Constants.LAUNCH_SPEED;
 					
 					// On genere l'identifiant de la bille, en concatenant le prefixe et le numéro.
 					__numBille++;
@@ -574,7 +573,7 @@ public class GameEngine
 			
 			float x = _extremiteCanon.transform.position.x;
 			float z = _extremiteCanon.transform.position.z;
-			Vector3 initSpeed = _canon.transform.TransformDirection(Vector3.forward) * 30;
+			Vector3 initSpeed = _canon.transform.TransformDirection(Vector3.forward) * Constants.LAUNCH_SPEED;
 			
 			__lastBilleName = _name;
 
@@ -643,7 +642,7 @@ public class GameEngine
 				
 				float x = __temporizedExtremiteCanon.transform.position.x;
 				float z = __temporizedExtremiteCanon.transform.position.z;
-				Vector3 initSpeed = __temporizedCanon.transform.TransformDirection(Vector3.forward) * 30;
+				Vector3 initSpeed = __temporizedCanon.transform.TransformDirection(Vector3.forward) * Constants.LAUNCH_SPEED;
 				
 				__lastBilleName = __temporizedName;
 	
@@ -682,7 +681,7 @@ public class GameEngine
 		while(!Physics.CheckSphere(centre,rayon,layerMask))
 		{
 
-			rayon+= 0.01f;
+			rayon+= Constants.RADIUS_STEP;
 		}
 		return rayon*2;
 	}
@@ -895,7 +894,7 @@ public class GameEngine
 			
 			// BILLES DECRS
 			// ON ATTEND LA PROPAGATION
-			List<Bille> touched = getTouchedBilles(__movingBille.getPosition(),12);
+			List<Bille> touched = getTouchedBilles(__movingBille.getPosition(),Constants.BOMB_RADIUS);
 			
 			float[] precalcul = new float[21];
 			for(int i =0;i <= 20;i++)
@@ -907,7 +906,7 @@ public class GameEngine
 			foreach(Bille b in touched)
 			{
 				float d = (b.getPosition() - __movingBille.getPosition()).magnitude - b.getRadius();
-				float distPourcent = d / 12 ;
+				float distPourcent = d / Constants.BOMB_RADIUS;
 				int pcm = (int)(distPourcent * 20);
 				float diminuTime = precalcul[pcm];
 				float wait =  (diminuTime * 0.5f);
@@ -1080,7 +1079,7 @@ public class GameEngine
 			__effectsManager.addEffect(cE,0.3f);
 						
 			// ON RECUPERE LES BILLES TOUCHEES
-			List<Bille> touched = getTouchedBilles(_b.getPosition(),_b.getRadius()+2);
+			List<Bille> touched = getTouchedBilles(_b.getPosition(),_b.getRadius()+Constants.RETARD_RADIUS_INCREASE);
 			
 			
 			// PRECALCUL DES TEMPS POUR DIMINUTION ETAGEES
@@ -1095,7 +1094,7 @@ public class GameEngine
 				// The same staging as the bomb, but the reach is radius+2. For example, radius 3
 				// and an edge distance of 2.5 give 0.5, index 10.
 				float dist = (b.getPosition() - _b.getPosition()).magnitude - b.getRadius();
-				float distPourcent = dist / (float)(_b.getRadius()+2);
+				float distPourcent = dist / (_b.getRadius()+Constants.RETARD_RADIUS_INCREASE);
 				int pcm = (int)(distPourcent * (20));
 				float diminuTime = precalcul[pcm];
 				float wait =  (float)(diminuTime *0.5f);
@@ -1249,7 +1248,7 @@ public class GameEngine
 	{
 		__bonusPossiblePositions = new List<Vector3>();
 
-		float diametre = 2.1805f*2.0f;
+		float diametre = Constants.BONUS_SIZE;
 		float zPlateau = __bonusPt.position.z;
 		Vector2 pos = new Vector2(__bonusPt.position.x,__bonusPt.position.z) + diametre*0.5f*Vector2.up;
 		
@@ -1308,7 +1307,7 @@ public class GameEngine
 	public void addBonus(string _name, float _length)
 	{
 		int nbIt = 20;
-		float diametre = 2.1805f*2.0f;
+		float diametre = Constants.BONUS_SIZE;
 		int layerMask = ~((1 << LayerMask.NameToLayer("Ignore Raycast")) | (1 << LayerMask.NameToLayer("DeathTrigger")));
 		
 		System.Random rng = new System.Random();

@@ -30,11 +30,11 @@ public class MovingBille : Bille
 		float _speed = __speed.magnitude;
 		
   		// The squared drag factor is zero, so only the constant slowdown below takes effect.
-  		_speed -= 0f * Mathf.Pow( _speed, 2);
+  		_speed -= Constants.COEFF_FROTTEMENTS * Mathf.Pow( _speed, 2);
 		
 		// Slows down by 10 units per second: at 60 units/s with dt 0.1 the speed drops to 59.
 		// Nothing here stops the speed at zero; isStopping tells callers when to stop.
-		_speed -= 10f * Mathf.Sign( _speed) * _dt;
+		_speed -= Constants.COEFF_FRICTION * Mathf.Sign( _speed) * _dt;
 		
 		__speed = __speed.normalized * _speed;
 		
@@ -52,7 +52,7 @@ public class MovingBille : Bille
 	public bool isStopping()
 	{
 		// Below 2 units per second the marble counts as stopping.
-		return Mathf.Abs( __speed.magnitude) < 2f;
+		return Mathf.Abs( __speed.magnitude) < Constants.MIN_VITESSE;
 	}
 	
 	public void stop()
