@@ -17,9 +17,8 @@ public class AnimatedTexture : MonoBehaviour {
 	}
 	
 	private void Update(){
-		int f = __currentFrame;
 		// Frame is derived from elapsed time, e.g. 0.35 s at 10 fps shows frame 3.
-		f = (int)((Time.realtimeSinceStartup - __startTime) * fps);
+		int f = (int)((Time.realtimeSinceStartup - __startTime) * fps);
 		if(f >= frames.Length){
 			f = 0;
 			__startTime = Time.realtimeSinceStartup;

@@ -87,8 +87,7 @@ public class ClassicGameUICtrl : GameUICtrl
     {
         if (scorePause != null)
         {
-            int scorePauseInt = __castedController.getScore();
-            scorePause.text = scorePauseInt.ToString();
+            scorePause.text = __castedController.getScore().ToString();
         }
 
         base.pause();
@@ -178,7 +177,7 @@ public class ClassicGameUICtrl : GameUICtrl
         {
             highscorePause.text = score.ToString();
         }
-        highscoreScreen.text = SavedInfosManager.getInstance().getClassicHighscore().ToString();
+        highscoreScreen.text = score.ToString();
         highscoreStick.reposition();
     }
 

@@ -143,7 +143,6 @@ public class GameEngine
 	public void setZoom(float _margeZ)
 	{
 		GameObject camera = GameObject.Find("GameCamera");
-		GameObject terrain = GameObject.Find("Terrain");
 		GameObject zoomObject = GameObject.Find("Terrain/ZoomObject");
 		
 		float xmin = 100000;
@@ -159,7 +158,7 @@ public class GameEngine
 		
 		// This is the share of the screen height left after the margin. For example, a margin of
 		// 100 on a 1000 px screen gives 0.9.
-		float EcartYpercent = (1-(_margeZ / (float)Screen.height));
+		float EcartYpercent = (1-(_margeZ / Screen.height));
 		
 		float centerX = (xmax+xmin)*0.5f;
 		float centerZ = (zmax+zmin)*0.5f;
@@ -392,7 +391,7 @@ public class GameEngine
 						// of marbles starts shrinking in step with the expanding border effect.
 						for(int i =0;i <= 20;i++)
 						{
-							float ratio = (float)i/(float)20;
+							float ratio = (float)i/20;
 							precalcul[i] = TweenEquations.EaseOut(ratio,0,1);
 						}
 						foreach(Bille b in touched)
@@ -406,10 +405,10 @@ public class GameEngine
 							float distPourcent = dist / Constants.BOMB_RADIUS;
 							int pcm = (int)(distPourcent * 20);
 							float diminuTime = precalcul[pcm];
-							float waitttt = (float)(diminuTime * 0.5f);
+							float wait = diminuTime * 0.5f;
 							DelayedDecrement dec = new DelayedDecrement();
 							dec.billeName = b.getName();
-							dec.time = Time.time + waitttt;
+							dec.time = Time.time + wait;
 							__delayedDecrement.Add(dec);
 						}
 						
@@ -485,18 +484,15 @@ public class GameEngine
 			// got is collected at its contact time, and getBonus removes it from the dictionary.
 			if(bd.time < Time.time )
 			{
-				BonusDestruction destr = __bonusEnd[name];
-				if(!destr.isGot)
+				if(!bd.isGot)
 				{
-					BonusDestruction des = __bonusEnd[name];
-					GameObject.Destroy(des.bonusObject);
+					GameObject.Destroy(bd.bonusObject);
 					__bonusEnd.Remove(name);
 					__gameController.bonusMissed();
 				}
 				else
 				{
-					BonusDestruction destryy = __bonusEnd[name];
-					getBonus(destryy.bonusObject);
+					getBonus(bd.bonusObject);
 				}
 			}
 		}
@@ -790,12 +786,10 @@ public class GameEngine
 								  (1 << LayerMask.NameToLayer("DeathTrigger")));
 				Vector3 pos = __movingBille.getPosition();
 				float radius = __movingBille.getRadius();
-				int nbTest = 0;
 				// This back-off has no step limit, unlike the single-collision case.
 				while(Physics.CheckSphere(pos,radius,layerMask))
 				{
 					pos -= __movingBille.getSpeed().normalized*0.03f;
-					nbTest++;
 				}
 				__movingBille.moveTo(pos.x,pos.z);
 				
@@ -899,7 +893,7 @@ public class GameEngine
 			float[] precalcul = new float[21];
 			for(int i =0;i <= 20;i++)
 			{
-				float r = (float)i/(float)20;
+				float r = (float)i/20;
 				precalcul[i] = TweenEquations.EaseOut(r,0,1);
 			}
 			
@@ -1086,7 +1080,7 @@ public class GameEngine
 			float[] precalcul = new float[21];
 			for(int i =0;i <= 20;i++)
 			{
-				float ratio = (float)i/(float)20;
+				float ratio = (float)i/20;
 				precalcul[i] = TweenEquations.EaseOut(ratio,0,1);
 			}
 			foreach(Bille b in touched)
@@ -1097,7 +1091,7 @@ public class GameEngine
 				float distPourcent = dist / (_b.getRadius()+Constants.RETARD_RADIUS_INCREASE);
 				int pcm = (int)(distPourcent * (20));
 				float diminuTime = precalcul[pcm];
-				float wait =  (float)(diminuTime *0.5f);
+				float wait =  (diminuTime *0.5f);
 				DelayedDecrement dec = new DelayedDecrement();
 				dec.billeName = b.getName();
 				dec.time = Time.time + wait;
@@ -1205,8 +1199,7 @@ public class GameEngine
 		List<Bille> outList = new List<Bille>();
 		foreach(Bille b in __staticsBilles)
 		{
-			float d;
-			d = (b.getPosition() - _pos).magnitude;
+			float d = (b.getPosition() - _pos).magnitude;
 			// A marble counts as touched when its disc overlaps the circle of the given radius.
 			if(d <  (_radius + b.getRadius()))
 			{
@@ -1256,7 +1249,6 @@ public class GameEngine
 		
 		int layerMask = (1 << LayerMask.NameToLayer("Bords"))|(1 << LayerMask.NameToLayer("DeathTrigger"));
 		
-		float t1 = Time.time;
 		while(!end)
 		{
 			Vector2 pos2 = pos + diametre*0.5f*Vector2.right;

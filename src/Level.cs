@@ -37,7 +37,7 @@ public class Level {
 		if(stars3Node != null){
 			// A missing star attribute keeps -1, so for bubble-count levels that rating can never
 			// be reached.
-			__stars3 = int.Parse(_levelNode.Attributes.GetNamedItem("star_3").InnerText);
+			__stars3 = int.Parse(stars3Node.InnerText);
 		}
 
 		//Params des bulles

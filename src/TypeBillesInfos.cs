@@ -98,29 +98,25 @@ public class TypeBillesInfos
 		TEXTURES_BILLES = new Dictionary<string, Texture2D>();
 		// Textures are keyed by asset name, so two assets with the same name in one folder make
 		// Add throw. The cast assumes each folder holds only Texture2D assets.
-		Object[] res = Resources.LoadAll("billes");
-		foreach(Object o in res)
+		foreach(Object o in Resources.LoadAll("billes"))
 		{
 			TEXTURES_BILLES.Add(o.name, (Texture2D)o);
 		}
 		
 		TEXTURES_BORDS = new Dictionary<string, Texture2D>();
-		Object[] res2 = Resources.LoadAll("bords");
-		foreach(Object o in res2)
+		foreach(Object o in Resources.LoadAll("bords"))
 		{
 			TEXTURES_BORDS.Add(o.name, (Texture2D)o);
 		}
 		
 		TEXTURES_CHIFFRES = new Dictionary<string, Texture2D>();
-		Object[] res3 = Resources.LoadAll("chiffres");
-		foreach(Object o in res3)
+		foreach(Object o in Resources.LoadAll("chiffres"))
 		{
 			TEXTURES_CHIFFRES.Add(o.name, (Texture2D)o);
 		}
 		
 		TEXTURES_BOMBES = new Dictionary<string, Texture2D>();
-		Object[] res4 = Resources.LoadAll("bombe");
-		foreach(Object o in res4)
+		foreach(Object o in Resources.LoadAll("bombe"))
 		{
 			TEXTURES_BOMBES.Add(o.name, (Texture2D)o);
 		}
