@@ -252,8 +252,8 @@ public class GameController
 			int num = int.Parse(attributes.GetNamedItem("num").InnerText);
 			TypeBille type = TypeBille.CLASSIQUE_3;	// On pose la valeur de base
 			
-			VirtualBille Bille = new VirtualBille (name, diametre, x, z, num, 3, type);
-			billesCrees.Add (name, Bille);
+			VirtualBille bille = new VirtualBille (name, diametre, x, z, num, 3, type);
+			billesCrees.Add (name, bille);
 		}
 
 		return billesCrees;

@@ -87,12 +87,12 @@ public class GameControllerClassic : GameController
 	
 	protected bool isScoreOk()
 	{
-		int _score100	= __score100 - 100;
-		int _scoreNeg	= -__scoreNeg;
+		int score100	= __score100 - 100;
+		int scoreNeg	= -__scoreNeg;
 		
 		// This is true only while all three encodings agree. Any single tampered field makes it
 		// false.
-		return ( __score == _score100 && __score == _scoreNeg );
+		return ( __score == score100 && __score == scoreNeg );
 	}
 	
 	protected void checkScore()

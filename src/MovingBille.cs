@@ -27,16 +27,16 @@ public class MovingBille : Bille
 	
 	public void update( float _dt)
 	{
-		float _speed = __speed.magnitude;
+		float speed = __speed.magnitude;
 		
   		// The squared drag factor is zero, so only the constant slowdown below takes effect.
-  		_speed -= Constants.COEFF_FROTTEMENTS * Mathf.Pow( _speed, 2);
+  		speed -= Constants.COEFF_FROTTEMENTS * Mathf.Pow( speed, 2);
 		
 		// Slows down by 10 units per second: at 60 units/s with dt 0.1 the speed drops to 59.
 		// Nothing here stops the speed at zero; isStopping tells callers when to stop.
-		_speed -= Constants.COEFF_FRICTION * Mathf.Sign( _speed) * _dt;
+		speed -= Constants.COEFF_FRICTION * Mathf.Sign( speed) * _dt;
 		
-		__speed = __speed.normalized * _speed;
+		__speed = __speed.normalized * speed;
 		
 		// Movement stays in the XZ plane.
 		__speed.y = 0f;

@@ -21,14 +21,14 @@ public class PokeballPika : MonoBehaviour {
 		Dictionary<string, Bille> billeList = __engine.getBilles();
 		// Needs at least two bubbles.
 		if(billeList != null && billeList.Count > 1){
-			IDictionaryEnumerator eki = billeList.GetEnumerator();
+			IDictionaryEnumerator enumerator = billeList.GetEnumerator();
 			// Random.Range with ints excludes the maximum, so the last entry, the marble just fired,
 			// is never picked.
 			int n = Random.Range(0, billeList.Count-1);
 			int i = 0;
-			while(eki.MoveNext()){
+			while(enumerator.MoveNext()){
 				if(i == n){
-					Bille b = (Bille)eki.Value;
+					Bille b = (Bille)enumerator.Value;
 					GameObject g = (GameObject)Instantiate(thunderEffect);
 					Vector3 pos = b.getPosition();
 					// Effect is drawn at fixed height 27 above the bubble.

@@ -40,7 +40,7 @@ public class PopupEndOfGameUICtrl : PopupStandardUICtrl
 
 	private string messageLabelContent = string.Empty;
 
-    public void setContent( bool _won, string score, string _adversaireName, string _rematchId)
+    public void setContent( bool _won, string _score, string _adversaireName, string _rematchId)
     {
 		__isPublic = false;
 		
@@ -59,7 +59,7 @@ public class PopupEndOfGameUICtrl : PopupStandardUICtrl
         }
         title.Localize();
 
-        this.score.text = score;
+        score.text = _score;
 		addFriendLabel.text = Localization.instance.Get( "multi_add_friend").Replace( "[player]", _adversaireName);
 		
 		// A non-empty rematch id means the opponent already asked; both buttons then carry that

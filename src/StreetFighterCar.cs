@@ -21,8 +21,8 @@ public class StreetFighterCar : MonoBehaviour {
 	
 	private void OnCollisionEnter(Collision _col){
 		Vector3 collisionNormal = new Vector3();
-		foreach(ContactPoint obj in _col.contacts){
-			collisionNormal += obj.normal;
+		foreach(ContactPoint contact in _col.contacts){
+			collisionNormal += contact.normal;
 		}
 		// Contact normals are summed and normalised to get one push direction.
 		collisionNormal.Normalize();
