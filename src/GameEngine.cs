@@ -160,10 +160,7 @@ public class GameEngine
 		// 100 on a 1000 px screen gives 0.9.
 		float EcartYpercent = (1-(_margeZ / Screen.height));
 		
-		float centerX = (xmax+xmin)*0.5f;
-		float centerZ = (zmax+zmin)*0.5f;
-		
-		float screenRatio = ((float)Screen.height)/((float)Screen.width);
+		float screenRatio = ((float)Screen.height)/Screen.width;
 		
 		// The orthographic size is half the view height. Width is converted through the aspect
 		// ratio, and depth is enlarged so it fits in the part of the screen above the margin. For
@@ -533,7 +530,7 @@ public class GameEngine
 				{
 					__gameController.billeThrow();
 					
-					float a = __canon.fire();
+					__canon.fire();
 	            	float x = __canon.getExtremiteCanon().x;
 					float z = __canon.getExtremiteCanon().z;
 					// Every launch path uses a speed of 30 along the cannon direction.
