@@ -355,7 +355,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 	}
 	
 	public void lastShot() {
-		SoundsManager.instance.playSound(12);
+		SoundsManager.instance.playSound(SoundsManager.SOUNDS_LAST_LIFE);
 		NGUITools.SetActive(lastBubble.gameObject,true);
 	}
 	
@@ -472,11 +472,11 @@ public class AdventureGameUICtrl : GameUICtrl {
 			if(_nbStars>0) {
 				endPopupTitle.text = Localization.instance.Get("adventure_end_success_"+_nbStars);
 				getFSM().SendEvent("level_end");
-				SoundsManager.instance.playSound(13);
+				SoundsManager.instance.playSound(SoundsManager.SOUNDS_LEVEL_DONE);
 			} else {
 				endPopupTitle.text = Localization.instance.Get("adventure_end_failed");
 				getFSM().SendEvent("death");
-				SoundsManager.instance.playSound(14);
+				SoundsManager.instance.playSound(SoundsManager.SOUNDS_LEVEL_FAILED);
 			}
 			disableHelp();
 			disablePause();
@@ -567,7 +567,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 			// The star sound plays only for earned stars (alpha 1), in step with that star's
 			// delay.
 			if(endPopupStars[i].alpha==1) {
-				SoundsManager.instance.playSound(10, animDuration*i);
+				SoundsManager.instance.playSound(SoundsManager.SOUNDS_STAR, animDuration*i);
 			}
 		}
 		htIn = new Hashtable();

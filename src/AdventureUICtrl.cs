@@ -635,7 +635,7 @@ public class AdventureUICtrl : UIController
 	public void playMusic()
 	{
 		// Plays menu track 0 through the shared sound manager.
-		SoundsManager.instance.playMusic(0,false);
+		SoundsManager.instance.playMusic(SoundsManager.MUSIC_MAIN,false);
 	}
 	
 	public void stopMusic()

@@ -292,7 +292,7 @@ public class ArcadeGameUICtrl : GameUICtrl
 
         if (nbVie == 0)
         {
-            SoundsManager.instance.playSound(12, 0f);
+            SoundsManager.instance.playSound(SoundsManager.SOUNDS_LAST_LIFE, 0f);
             NGUITools.SetActive(lastLife.gameObject, true);
         }
 
@@ -369,7 +369,7 @@ public class ArcadeGameUICtrl : GameUICtrl
             levelcomplete.text = Localization.instance.Get("arcade_level_complete").Replace("[id_level]", id.ToString());
             titleLabel.text = Localization.instance.Get("arcade_current_level").Replace("[id_level]", (id + 1) + " / " + __manager.getNbLevel());
             getFSM().SendEvent("next_level");
-            SoundsManager.instance.playSound(13, 0.1f);
+            SoundsManager.instance.playSound(SoundsManager.SOUNDS_LEVEL_DONE, 0.1f);
         }
         else
         {
@@ -435,7 +435,7 @@ public class ArcadeGameUICtrl : GameUICtrl
     {
         if (_points > 0)
         {
-            SoundsManager.instance.playSound(7, 0f);
+            SoundsManager.instance.playSound(SoundsManager.SOUNDS_COMBO, 0f);
 
             Vector2 billePosition = __camera.camera.WorldToScreenPoint(_bille.getPosition());
             Vector3 worldCoord = camera.ScreenToWorldPoint(billePosition);
@@ -449,7 +449,7 @@ public class ArcadeGameUICtrl : GameUICtrl
 
     public void onBonus(GameObject bonus, int _nbBonus, bool _allBonus)
     {
-        SoundsManager.instance.playSound(6, 0f);
+        SoundsManager.instance.playSound(SoundsManager.SOUNDS_BONUS, 0f);
 
         Vector2 billePosition = __camera.camera.WorldToScreenPoint(bonus.transform.position);
         Vector3 worldCoord = camera.ScreenToWorldPoint(billePosition);
@@ -490,7 +490,7 @@ public class ArcadeGameUICtrl : GameUICtrl
 
         yield return new WaitForSeconds(1);
 
-        SoundsManager.instance.playSound(11, 0f);
+        SoundsManager.instance.playSound(SoundsManager.SOUNDS_BONUS_PERFECT, 0f);
         Vector2 position = camera.camera.WorldToScreenPoint(bonus[1].transform.position);
         position.y += 30;
         Vector3 goPosition = camera.ScreenToWorldPoint(position);
@@ -614,7 +614,7 @@ public class ArcadeGameUICtrl : GameUICtrl
     /// </summary>
     public void onBubbledozer()
     {
-        SoundsManager.instance.playSound(9, 0f);
+        SoundsManager.instance.playSound(SoundsManager.SOUNDS_BBDOZER, 0f);
 
         Vector2 position = camera.camera.WorldToScreenPoint(bbDozerAnchor.transform.position);
         Vector3 goPosition = camera.ScreenToWorldPoint(position);
@@ -753,7 +753,7 @@ public class ArcadeGameUICtrl : GameUICtrl
         {
             getFSM().SendEvent("end_game");
             levelcomplete.text = Localization.instance.Get("arcade_completed");
-            SoundsManager.instance.playSound(13, 0f);
+            SoundsManager.instance.playSound(SoundsManager.SOUNDS_LEVEL_DONE, 0f);
         }
     }
 
@@ -785,7 +785,7 @@ public class ArcadeGameUICtrl : GameUICtrl
             Vector3 goPosition = camera.ScreenToWorldPoint(position);
             popNotif(Localization.instance.Get("arcade_bonus_vie") + "\n+" + 10, goPosition, 1.4f, NGUITools.ParseColor("f1381c", 0), Color.white);
 
-            SoundsManager.instance.playSound(10, 0f);
+            SoundsManager.instance.playSound(SoundsManager.SOUNDS_STAR, 0f);
 
             __castedController.addScorePoints(10);
             updateScore();
