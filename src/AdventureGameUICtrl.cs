@@ -371,7 +371,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 		UILabel text = notif.GetComponentInChildren<UILabel>();
 		text.text = Localization.instance.Get("arcade_bbdozer");
 		text.color = Color.white;
-		text.effectColor = NGUITools.ParseColor("f1381c", 0);
+		text.effectColor = EnvConstants.RED_COLOR;
 		notif.transform.position = anchorWorldPos;
 		OnDestroySendMessage onDestroia = notif.AddComponent<OnDestroySendMessage>();
 		// Unlike popNotif, the callback goes through a delegate here instead of target/message.
@@ -386,7 +386,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 			// through the UI camera.
 			Vector2 screenPos = (Vector2)__camera.camera.WorldToScreenPoint(_bille.getPosition());
 			Vector3 worldPos = camera.ScreenToWorldPoint(screenPos);
-			Color effectColor = NGUITools.ParseColor("f1d41c", 0);
+			Color effectColor = EnvConstants.YELLOW_COLOR;
 			// Label scale is a third of the bubble radius; for example, radius 30 gives scale 10.
 			popNotif(Localization.instance.Get("arcade_combo")+"\n+"+_points,worldPos,_bille.getRadius()/3,Color.white,effectColor);
 		}

@@ -440,7 +440,7 @@ public class ArcadeGameUICtrl : GameUICtrl
             Vector2 billePosition = __camera.camera.WorldToScreenPoint(_bille.getPosition());
             Vector3 worldCoord = camera.ScreenToWorldPoint(billePosition);
 
-            Color effectColor = NGUITools.ParseColor("f1d41c", 0);
+            Color effectColor = EnvConstants.YELLOW_COLOR;
             popNotif(Localization.instance.Get("arcade_combo") + "\n+" + _points, worldCoord, _bille.getRadius() / 3f, Color.white, effectColor);
         }
 
@@ -624,7 +624,7 @@ public class ArcadeGameUICtrl : GameUICtrl
         UILabel notif = go.GetComponentInChildren<UILabel>();
         notif.text = Localization.instance.Get("arcade_bbdozer");
         notif.color = Color.white;
-        notif.effectColor = NGUITools.ParseColor("f1381c", 0);
+        notif.effectColor = EnvConstants.RED_COLOR;
         go.transform.position = goPosition;
         OnDestroySendMessage message = go.AddComponent<OnDestroySendMessage>();
         message.action = endPopNotif;
@@ -641,7 +641,7 @@ public class ArcadeGameUICtrl : GameUICtrl
         position.y += 30;
         Vector3 goPosition = camera.ScreenToWorldPoint(position);
 
-        popNotif(Localization.instance.Get("arcade_bombe_go"), goPosition, 0.7f, Color.white, NGUITools.ParseColor("3c3c39", 0));
+        popNotif(Localization.instance.Get("arcade_bombe_go"), goPosition, 0.7f, Color.white, EnvConstants.BROWN_COLOR);
         __nbBombes++;
     }
 
@@ -783,7 +783,7 @@ public class ArcadeGameUICtrl : GameUICtrl
             Vector2 position = camera.camera.WorldToScreenPoint(lifeGO.transform.position);
             position.y += 30;
             Vector3 goPosition = camera.ScreenToWorldPoint(position);
-            popNotif(Localization.instance.Get("arcade_bonus_vie") + "\n+" + 10, goPosition, 1.4f, NGUITools.ParseColor("f1381c", 0), Color.white);
+            popNotif(Localization.instance.Get("arcade_bonus_vie") + "\n+" + 10, goPosition, 1.4f, EnvConstants.RED_COLOR, Color.white);
 
             SoundsManager.instance.playSound(SoundsManager.SOUNDS_STAR, 0f);
 
