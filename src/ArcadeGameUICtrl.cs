@@ -494,7 +494,7 @@ public class ArcadeGameUICtrl : GameUICtrl
         Vector2 position = camera.camera.WorldToScreenPoint(bonus[1].transform.position);
         position.y += 30;
         Vector3 goPosition = camera.ScreenToWorldPoint(position);
-        popNotif(Localization.instance.Get("arcade_bonus_all") + "\n+" + 7, goPosition, 1.5f, EnvConstants.YELLOW_COLOR, EnvConstants.BLUE_COLOR);
+        popNotif(Localization.instance.Get("arcade_bonus_all") + "\n+" + Constants.ALL_BONUS_POINTS, goPosition, 1.5f, EnvConstants.YELLOW_COLOR, EnvConstants.BLUE_COLOR);
 
         updateScore();
     }
@@ -783,11 +783,11 @@ public class ArcadeGameUICtrl : GameUICtrl
             Vector2 position = camera.camera.WorldToScreenPoint(lifeGO.transform.position);
             position.y += 30;
             Vector3 goPosition = camera.ScreenToWorldPoint(position);
-            popNotif(Localization.instance.Get("arcade_bonus_vie") + "\n+" + 10, goPosition, 1.4f, EnvConstants.RED_COLOR, Color.white);
+            popNotif(Localization.instance.Get("arcade_bonus_vie") + "\n+" + Constants.LIFE_POINTS, goPosition, 1.4f, EnvConstants.RED_COLOR, Color.white);
 
             SoundsManager.instance.playSound(SoundsManager.SOUNDS_STAR, 0f);
 
-            __castedController.addScorePoints(10);
+            __castedController.addScorePoints(Constants.LIFE_POINTS);
             updateScore();
         }
 

@@ -25,7 +25,7 @@ public class GameControllerArcade : GameController {
 	/// Play continues while this stays at zero or above, so starting at 3 the fourth death ends the
 	/// game.
 	/// </summary>
-	protected int __nbVies = 3;
+	protected int __nbVies = Constants.ARCADE_NB_VIES;
 	protected bool __isLevelCompleted;
 
 	protected ArcadeModeManager __arcadeManager;
@@ -62,7 +62,7 @@ public class GameControllerArcade : GameController {
 		__bonusPopped = 0;
 		__bonusMissed = 0;
 		__bonusGot = 0;
-		__nbVies = 3;
+		__nbVies = Constants.ARCADE_NB_VIES;
 
 		// Les données
 		__arcadeManager = _modeManager;
@@ -161,7 +161,7 @@ public class GameControllerArcade : GameController {
 				// A due bonus waits until no bille is moving.
 				if (Time.time > __bonusToAdd[key] && !__gameEngine.isBilleMoving()) {
 					// Ajout du bonus à la fin de la liste des billes
-					__gameEngine.addBonus(key, 8f);
+					__gameEngine.addBonus(key, Constants.BONUS_LENGTH);
 					__bonusToAdd.Remove(key);
 					__bonusPopped++;
 				}
@@ -215,9 +215,9 @@ public class GameControllerArcade : GameController {
 			// 6, 9) also triggers onBubbledozer. Three in one throw earn gain, gain + 5 and gain +
 			// 5.
 			if (__nbDestroyedBillesDuringThrow > 1) {
-				addScorePoints(5);
+				addScorePoints(Constants.NB_PTS_COMBO);
 				if (__view != null) {
-					__view.onCombo(_bille, gainPoint + 5);
+					__view.onCombo(_bille, gainPoint + Constants.NB_PTS_COMBO);
 					if (__nbDestroyedBillesDuringThrow % 3 == 0) {
 						__view.onBubbledozer();
 					}
@@ -375,7 +375,7 @@ public class GameControllerArcade : GameController {
 		bool won = __bonusGot == 3;
 
 		if (won) {
-			addScorePoints(7);
+			addScorePoints(Constants.ALL_BONUS_POINTS);
 		}
 
 		if (__view != null) {
@@ -388,7 +388,7 @@ public class GameControllerArcade : GameController {
 		__score = 0;
 		__score100 = 100;
 		__scoreNeg = 0;
-		__nbVies = 3;
+		__nbVies = Constants.ARCADE_NB_VIES;
 	}
 
 	#region SetterGetter
