@@ -364,7 +364,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 	/// then screen -&gt; world through the other, so it shows up in this UI's space.
 	/// </summary>
 	public void onBubbledozer() {
-		Vector2 anchorScreenPos = (Vector2)camera.camera.WorldToScreenPoint(bbDozerAnchor.transform.position);
+		Vector2 anchorScreenPos = camera.camera.WorldToScreenPoint(bbDozerAnchor.transform.position);
 		Vector3 anchorWorldPos = camera.ScreenToWorldPoint(anchorScreenPos);
 		GameObject notifElem = (GameObject)Resources.Load("bbdozer");
 		GameObject notif = NGUITools.AddChild(gameObject,notifElem);
@@ -384,7 +384,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 		if(_points>0) {
 			// Bubble position is projected through the game camera (__camera) and then unprojected
 			// through the UI camera.
-			Vector2 screenPos = (Vector2)__camera.camera.WorldToScreenPoint(_bille.getPosition());
+			Vector2 screenPos = __camera.camera.WorldToScreenPoint(_bille.getPosition());
 			Vector3 worldPos = camera.ScreenToWorldPoint(screenPos);
 			Color effectColor = EnvConstants.YELLOW_COLOR;
 			// Label scale is a third of the bubble radius; for example, radius 30 gives scale 10.
@@ -395,7 +395,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 	
 	public void onBilleDestroyed(Bille _bille, int _points) {
 		if(_points>0) {
-			Vector2 screenPos = (Vector2)__camera.camera.WorldToScreenPoint(_bille.getPosition());
+			Vector2 screenPos = __camera.camera.WorldToScreenPoint(_bille.getPosition());
 			Vector3 worldPos = camera.ScreenToWorldPoint(screenPos);
 			Color effectColor = EnvConstants.BLUE_COLOR;
 			// Types not listed, such as BOMBE, keep the blue default.
@@ -419,7 +419,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 	}
 	
 	public void onBombeShot(Bille _bille) {
-		Vector2 screenPos = (Vector2)__camera.camera.WorldToScreenPoint(_bille.getPosition());
+		Vector2 screenPos = __camera.camera.WorldToScreenPoint(_bille.getPosition());
 		Vector3 worldPos = camera.ScreenToWorldPoint(screenPos);
 		Color effectColor = EnvConstants.BROWN_COLOR;
 		popNotif(Localization.instance.Get("arcade_boum"),worldPos,_bille.getRadius()*1.3f,Color.white,effectColor);

@@ -317,7 +317,7 @@ public class GameControllerArcade : GameController {
 	public float getScoreInPercent() {
 		int objectifScore = ((LevelScore)__currentLevel).getScoreObjectif();
 		// Based on destroyed billes, not on __score, so 15 of 60 gives 0.25.
-		return (float)__nbDestroyedBilles / (float)objectifScore;
+		return (float)__nbDestroyedBilles / objectifScore;
 	}
 
 	public int getObjective() {
