@@ -14,8 +14,6 @@ public class AdventureModeManager{
 		doc.LoadXml(_xml);
 		
 		XmlNode root = doc.DocumentElement;
-		XmlAttributeCollection atts = root.Attributes;
-
 		
 		XmlNodeList worldRoots = root.SelectNodes("world");
 		__worlds = new List<World>();

@@ -16,8 +16,6 @@ public class ArcadeModeManager {
 		doc.LoadXml(_xml);
 		
 		XmlNode root = doc.DocumentElement;
-		XmlAttributeCollection atts = root.Attributes;
-
 		
 		XmlNodeList levelsRoot = root.SelectNodes("level");
 		__levels = new List<Level>();

@@ -113,7 +113,6 @@ public class GameControllerAdventure : GameController {
 		__isLevelCompleted = __isLevelCompleted || __currentLevel.isCompleted(__nbDestroyedBilles, __nbCoups, __gameEngine.getBilles().Count);
 
 		bool isLevelLost = __currentLevel.isLost(__nbDestroyedBilles, __nbCoups, __gameEngine.getBilles().Count);
-		bool isLevelFinished = __currentLevel.isFinished(__nbDestroyedBilles, __nbCoups, __gameEngine.getBilles().Count);
 
 		if (__view != null) {
 			__view.updateProgress();

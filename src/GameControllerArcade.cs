@@ -181,7 +181,6 @@ public class GameControllerArcade : GameController {
 		__isLevelCompleted = __isLevelCompleted || __currentLevel.isCompleted(__nbDestroyedBilles, __nbCoups, __gameEngine.getBilles().Count);
 		
 		bool isLevelLost = __currentLevel.isLost(__nbDestroyedBilles, __nbCoups, __gameEngine.getBilles().Count);
-		bool isLevelFinished = __currentLevel.isFinished(__nbDestroyedBilles, __nbCoups, __gameEngine.getBilles().Count);
 
 		if (_bille.getType() == TypeBille.BOMBE && __view != null) {
 			__view.onBombeShot(_bille);
@@ -199,8 +198,6 @@ public class GameControllerArcade : GameController {
 
 			int objectifScore = ((LevelScore)__currentLevel).getScoreObjectif();
 			
-			float percent = (float)__nbDestroyedBilles / (float)objectifScore;
-
 
 			// Incrémentation du nombre de billes éclatées
 			__nbDestroyedBilles++;
@@ -225,8 +222,6 @@ public class GameControllerArcade : GameController {
 			} else if (__view != null) {
 				__view.onBilleDestroyed(_bille, gainPoint);
 			}
-
-			float scorePercent = (float)__nbDestroyedBilles / (float)objectifScore;
 
 
 			
