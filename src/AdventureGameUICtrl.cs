@@ -386,9 +386,8 @@ public class AdventureGameUICtrl : GameUICtrl {
 			// through the UI camera.
 			Vector2 screenPos = __camera.camera.WorldToScreenPoint(_bille.getPosition());
 			Vector3 worldPos = camera.ScreenToWorldPoint(screenPos);
-			Color effectColor = EnvConstants.YELLOW_COLOR;
 			// Label scale is a third of the bubble radius; for example, radius 30 gives scale 10.
-			popNotif(Localization.instance.Get("arcade_combo")+"\n+"+_points,worldPos,_bille.getRadius()/3,Color.white,effectColor);
+			popNotif(Localization.instance.Get("arcade_combo")+"\n+"+_points,worldPos,_bille.getRadius()/3,Color.white,EnvConstants.YELLOW_COLOR);
 		}
 		updateProgress();
 	}
@@ -421,8 +420,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 	public void onBombeShot(Bille _bille) {
 		Vector2 screenPos = __camera.camera.WorldToScreenPoint(_bille.getPosition());
 		Vector3 worldPos = camera.ScreenToWorldPoint(screenPos);
-		Color effectColor = EnvConstants.BROWN_COLOR;
-		popNotif(Localization.instance.Get("arcade_boum"),worldPos,_bille.getRadius()*1.3f,Color.white,effectColor);
+		popNotif(Localization.instance.Get("arcade_boum"),worldPos,_bille.getRadius()*1.3f,Color.white,EnvConstants.BROWN_COLOR);
 	}
 	
 	protected void popNotif(string _content, Vector3 _position, float _scale, Color _textcolor, Color _effectcolor) {

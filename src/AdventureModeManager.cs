@@ -202,18 +202,16 @@ public class AdventureModeManager{
 	
 	public Level getNextLevel(int _worldId, int _levelId){
 		Level result = null;
-		int levelId = _levelId;
 		// Same rule as the overload above, keyed by ids; for example with 10 levels, ids 8 and 9
 		// both lead to world + 1, level 0.
-		if(levelId >= __worlds[_worldId].getNbLevels() - 2){
-			int worldId = _worldId;
-			if(worldId < __worlds.Count - 1){
-				result = getLevel(worldId + 1, 0);
+		if(_levelId >= __worlds[_worldId].getNbLevels() - 2){
+			if(_worldId < __worlds.Count - 1){
+				result = getLevel(_worldId + 1, 0);
 			}else{
 				result = null;
 			}
 		}else{
-			result = __worlds[_worldId].getLevel(levelId + 1);
+			result = __worlds[_worldId].getLevel(_levelId + 1);
 		}
 		
 		return result;

@@ -165,8 +165,7 @@ public class ArcadeGameUICtrl : GameUICtrl
 
         if (scorePause != null && __castedController != null)
         {
-            int scorePauseInt = __castedController.getScore();
-            scorePause.text = scorePauseInt.ToString();
+            scorePause.text = __castedController.getScore().ToString();
         }
     }
 
@@ -220,7 +219,7 @@ public class ArcadeGameUICtrl : GameUICtrl
         {
             highscorePause.text = score.ToString();
         }
-        highscoreScreen.text = SavedInfosManager.getInstance().getArcadeHighscore().ToString();
+        highscoreScreen.text = score.ToString();
         highscoreStick.reposition();
     }
 
@@ -228,12 +227,9 @@ public class ArcadeGameUICtrl : GameUICtrl
     {
         // The bar is filled from the controller's percentage. The "x/y" label is capped, so going
         // past the objective still shows, for example, 3/3 rather than 4/3.
-        float progressionValue = __castedController.getScoreInPercent();
+        progression.setAmount(__castedController.getScoreInPercent());
 
-        progression.setAmount(progressionValue);
-
-        int levelId = __manager.getCurrentLevel().getId() + 1;
-        progressionLevelLabel.text = Localization.instance.Get("arcade_current_level").Replace("[id_level]", levelId.ToString());
+        progressionLevelLabel.text = Localization.instance.Get("arcade_current_level").Replace("[id_level]", (__manager.getCurrentLevel().getId() + 1).ToString());
 
         int value = __castedController.getProgress();
         if (value > __castedController.getObjective())
@@ -440,8 +436,7 @@ public class ArcadeGameUICtrl : GameUICtrl
             Vector2 billePosition = __camera.camera.WorldToScreenPoint(_bille.getPosition());
             Vector3 worldCoord = camera.ScreenToWorldPoint(billePosition);
 
-            Color effectColor = EnvConstants.YELLOW_COLOR;
-            popNotif(Localization.instance.Get("arcade_combo") + "\n+" + _points, worldCoord, _bille.getRadius() / 3f, Color.white, effectColor);
+            popNotif(Localization.instance.Get("arcade_combo") + "\n+" + _points, worldCoord, _bille.getRadius() / 3f, Color.white, EnvConstants.YELLOW_COLOR);
         }
 
         updateProgress();
@@ -469,8 +464,7 @@ public class ArcadeGameUICtrl : GameUICtrl
     protected IEnumerator checkBonus(int _id)
     {
         yield return new WaitForSeconds(0.35f);
-        GameObject bonusGO = bonusGot[_id].gameObject;
-        NGUITools.SetActive(bonusGO, true);
+        NGUITools.SetActive(bonusGot[_id].gameObject, true);
         bonusGot[_id].Reset();
 
     }
@@ -653,8 +647,7 @@ public class ArcadeGameUICtrl : GameUICtrl
         Vector2 position = __camera.camera.WorldToScreenPoint(_bille.getPosition());
         Vector3 worldCoord = camera.ScreenToWorldPoint(position);
 
-        Color effectColor = EnvConstants.BROWN_COLOR;
-        popNotif(Localization.instance.Get("arcade_boum"), worldCoord, _bille.getRadius() * 1.3f, Color.white, effectColor);
+        popNotif(Localization.instance.Get("arcade_boum"), worldCoord, _bille.getRadius() * 1.3f, Color.white, EnvConstants.BROWN_COLOR);
     }
 
     /// <summary>

@@ -233,7 +233,7 @@ public class GameControllerAdventure : GameController {
 
 		// Here __currentBubbleIndex equals the number of bubbles shot.
 		int nbStars = __currentLevel.getNbStars(__currentBubbleIndex, __score);
-		Debug.Log ("NB STARS : " + __currentLevel.getNbStars(__currentBubbleIndex, __score));
+		Debug.Log ("NB STARS : " + nbStars);
 		bool hasSet = __adventureManager.setLevelNbStars(__currentLevel.getWorld().getId(), __currentLevel.getId(), nbStars);
 
 		Level nextLevel = __adventureManager.getNextLevel(__currentLevel);

@@ -105,8 +105,7 @@ public class GameControllerArcade : GameController {
 		__bonusToAdd.Clear();
 
 		// The new scene has its own StaticBilles, so the template is looked up again.
-		GameObject goStaticBilles = GameObject.Find("Terrain/StaticBilles");
-		__staticBilles = goStaticBilles;
+		__staticBilles = GameObject.Find("Terrain/StaticBilles");
 		
 		// Mise en place du terrain
 		initCanon();
