@@ -236,8 +236,6 @@ public class GameControllerAdventure : GameController {
 		Debug.Log ("NB STARS : " + nbStars);
 		bool hasSet = __adventureManager.setLevelNbStars(__currentLevel.getWorld().getId(), __currentLevel.getId(), nbStars);
 
-		Level nextLevel = __adventureManager.getNextLevel(__currentLevel);
-		
 		if (__view != null) {
 			// The stars display is refreshed only when the manager reports that it stored the
 			// value.
