@@ -11,7 +11,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 
 	protected string progressPrefix = string.Empty;
 	protected AdventureModeManager __manager;
-	protected GameControllerAdventure __castedControllers;
+	protected GameControllerAdventure __castedController;
 	
 	protected AdventureUICtrl __levelsView;
 	
@@ -63,8 +63,8 @@ public class AdventureGameUICtrl : GameUICtrl {
 		int idWorld = __currentLevel.getWorld().getId();
 		int idLevel = __currentLevel.getId();
 		__controller = new GameControllerAdventure(__manager,idWorld,idLevel);
-		__castedControllers = (GameControllerAdventure)__controller;
-		__castedControllers.setView(this);
+		__castedController = (GameControllerAdventure)__controller;
+		__castedController.setView(this);
 		NGUITools.SetActive(__camera,false);      
 
 		__canon  = GameObject.Find("Terrain/Canons/P1");
@@ -218,7 +218,7 @@ public class AdventureGameUICtrl : GameUICtrl {
 			__currentBubble = currentBubbleContainer.GetComponentInChildren<UISprite>();
 		}
 		__currentBubble.alpha = 1;
-		TypeBille type = __castedControllers.getCurrentBubble();
+		TypeBille type = __castedController.getCurrentBubble();
 		string bill = string.Empty;
 		// A type not listed gives an empty sprite name.
 		switch(type) {
@@ -243,9 +243,9 @@ public class AdventureGameUICtrl : GameUICtrl {
 		if(__nextBubble == null) {
 			__nextBubble = nextBubbleContainer.GetComponentInChildren<UISprite>();
 		}
-		if(__castedControllers.hasNextBubble()) {
+		if(__castedController.hasNextBubble()) {
 			__nextBubble.alpha = 1;
-			type = __castedControllers.getNextBubble();
+			type = __castedController.getNextBubble();
 			bill = string.Empty;
 			switch(type) {
 			case TypeBille.CLASSIQUE_3 :
@@ -333,13 +333,13 @@ public class AdventureGameUICtrl : GameUICtrl {
 		string txt1 = string.Empty;
 		string txt2 = string.Empty;
 		if(__useScore) {
-			txt1 = Localization.instance.Get("adventure_prefix_score")+" "+__castedControllers.getBubblesDestroyed();;
+			txt1 = Localization.instance.Get("adventure_prefix_score")+" "+__castedController.getBubblesDestroyed();;
 		}
 		if(__useNbShots) {
 			if(txt1.Equals(string.Empty)) {
-				txt1 = Localization.instance.Get("adventure_prefix_shoots")+" "+__castedControllers.getNbShot();;
+				txt1 = Localization.instance.Get("adventure_prefix_shoots")+" "+__castedController.getNbShot();;
 			} else {
-				txt2 = Localization.instance.Get("adventure_prefix_shoots")+" "+__castedControllers.getNbShot();
+				txt2 = Localization.instance.Get("adventure_prefix_shoots")+" "+__castedController.getNbShot();
 			}
 		}
 		if(__useNbBubblesOnScreen) {
@@ -373,10 +373,10 @@ public class AdventureGameUICtrl : GameUICtrl {
 		text.color = Color.white;
 		text.effectColor = EnvConstants.RED_COLOR;
 		notif.transform.position = anchorWorldPos;
-		OnDestroySendMessage onDestroia = notif.AddComponent<OnDestroySendMessage>();
+		OnDestroySendMessage message = notif.AddComponent<OnDestroySendMessage>();
 		// Unlike popNotif, the callback goes through a delegate here instead of target/message.
 		// Both paths still decrement the same counter.
-		onDestroia.action = endPopNotif;
+		message.action = endPopNotif;
 		__nbNotifsPop++;
     }
 	
@@ -432,9 +432,9 @@ public class AdventureGameUICtrl : GameUICtrl {
 		text.effectColor = _effectcolor;
 		notif.transform.position = _position;
 		notif.transform.localScale *= _scale;
-		OnDestroySendMessage onDestroia = notif.AddComponent<OnDestroySendMessage>();
-		onDestroia.target = gameObject;
-		onDestroia.message = "endPopNotif";
+		OnDestroySendMessage message = notif.AddComponent<OnDestroySendMessage>();
+		message.target = gameObject;
+		message.message = "endPopNotif";
 		__nbNotifsPop++;
 	}
 	

@@ -442,11 +442,11 @@ public class ArcadeGameUICtrl : GameUICtrl
         updateProgress();
     }
 
-    public void onBonus(GameObject bonus, int _nbBonus, bool _allBonus)
+    public void onBonus(GameObject _bonus, int _nbBonus, bool _allBonus)
     {
         SoundsManager.instance.playSound(SoundsManager.SOUNDS_BONUS, 0f);
 
-        Vector2 billePosition = __camera.camera.WorldToScreenPoint(bonus.transform.position);
+        Vector2 billePosition = __camera.camera.WorldToScreenPoint(_bonus.transform.position);
         Vector3 worldCoord = camera.ScreenToWorldPoint(billePosition);
 
         popNotif(Localization.instance.Get("arcade_bonus") + "\n+1", worldCoord, 1, Color.white, EnvConstants.BLUE_COLOR);
