@@ -160,14 +160,14 @@ public class AdventureModeManager{
 			// The bonus level opens only on a three-star result with every other level at 3; the
 			// loop checks all ids from 0 to count - 2.
 			if( lastLevel == -1 && _nbStars == 3){
-				bool unlockLastLevelLastWorld = true;
+				bool unlockLastLevel = true;
 				for(int i = 0; i < __worlds[_worldId].getNbLevels() - 1; i++){
 					if(getLevelNbStars(_worldId, i) != 3){
-						unlockLastLevelLastWorld = false;
+						unlockLastLevel = false;
 					}
 				}
 				
-				if(unlockLastLevelLastWorld){
+				if(unlockLastLevel){
 					PlayerPrefs.SetInt("World_" + _worldId + "_Level_" + (__worlds[_worldId].getNbLevels() - 1), 0);
 				}
 			}
