@@ -161,9 +161,6 @@ public class GameControllerMulti : GameController
 				__playersScore[0] = int.Parse(attribute.GetNamedItem("score_1").InnerText);
 				__playersScore[1] = int.Parse(attribute.GetNamedItem("score_2").InnerText);
 				
-				//maybe useless - check with single player
-				string scene = attribute.GetNamedItem("scene").InnerText;
-				
 				int _playingId = int.Parse(attribute.GetNamedItem("playing").InnerText);
 				int _isEnded   = int.Parse(attribute.GetNamedItem("is_ended").InnerText);
 				
@@ -199,11 +196,9 @@ public class GameControllerMulti : GameController
 					int round = int.Parse(attribute.GetNamedItem("nbRounds").InnerText);
 					// A playing value of -1 marks the end of a round. The value subtracted is the
 					// whole nbRounds, and nbRounds <= 1 means this replay decides the game.
-					int victory = round;
+					__playersScore[__myPlayerIndex] -= round;
 					
-					__playersScore[__myPlayerIndex] -= victory;
-					
-					if(victory <= 1)
+					if(round <= 1)
 					{
 						__gameEnded = true;
 					}
@@ -831,7 +826,6 @@ public class GameControllerMulti : GameController
 	
 	public bool sendMessage(string _text)
 	{
-		int _gameId = __idGame;
 		int _playerId = __playersId[getOtherPlayerIndex()];
 		
 		bool _result = true;
@@ -890,20 +884,17 @@ public class GameControllerMulti : GameController
 	/// </summary>
 	public string getPlayerName(int _num)
 	{
-		int _index = _num-1;
-		return __playersName[_index];
+		return __playersName[_num-1];
 	}
 	
 	public int getPlayerScore(int _num)
 	{
-		int _index = _num-1;
-		return __playersScore[_index];
+		return __playersScore[_num-1];
 	}
 	
 	public int getPlayerId(int _num)
 	{
-		int _index = _num-1;
-		return __playersId[_index];
+		return __playersId[_num-1];
 	}
 	
 	public void setNewMessage(string _message)
@@ -960,12 +951,6 @@ public class GameControllerMulti : GameController
 		__playersScore = new int[2];
 		__playersScore[0] = int.Parse(attribute.GetNamedItem("score_1").InnerText);
 		__playersScore[1] = int.Parse(attribute.GetNamedItem("score_2").InnerText);
-		
-		//maybe useless - check with single player
-		string scene = attribute.GetNamedItem("scene").InnerText;
-		
-		int _playingId = int.Parse(attribute.GetNamedItem("playing").InnerText);
-		int _isEnded   = int.Parse(attribute.GetNamedItem("is_ended").InnerText);
 		
 		__isFaceToFace = (int.Parse(attribute.GetNamedItem("isFaceToFace").InnerText)==1);
 		__isFriendGame = (int.Parse(attribute.GetNamedItem("isFriendGame").InnerText)==1);

@@ -162,8 +162,7 @@ public class MultiUICtrl : GameUICtrl
     protected void parseGameVersion (object _obj)
     {
         hideLoading ();
-        string res = (string)_obj;
-        XmlDocument xDoc = loadXml (res);
+        XmlDocument xDoc = loadXml ((string)_obj);
         string version = xDoc.SelectSingleNode ("/answer").Attributes.GetNamedItem ("version").Value;
         if (version.Equals (VERSION)) {
             getFSM ().SendEvent ("next");
@@ -208,9 +207,7 @@ public class MultiUICtrl : GameUICtrl
     
     protected void callBackGetGameList (object _value)
     {
-        string res = (string)_value;
-
-        parseGames (res);
+        parseGames ((string)_value);
         hideLoading ();
         openScreen ();
         
@@ -310,9 +307,8 @@ public class MultiUICtrl : GameUICtrl
     protected void openScreen ()
     {
         string anim_to_play = string.Empty;
-        int nbGames = getNbGamesToShow ();
         
-        if (nbGames > 0) {
+        if (getNbGamesToShow () > 0) {
             anim_to_play = "open_games_list";
         } else {
             anim_to_play = "new_game";
@@ -887,8 +883,7 @@ public class MultiUICtrl : GameUICtrl
     
     protected void parseRandomUserId (object _value)
     {
-        string res = (string)_value;
-        XmlDocument xDoc = loadXml (res);
+        XmlDocument xDoc = loadXml ((string)_value);
         
         XmlNode answerNode = xDoc.SelectSingleNode ("/bubbledozer/user");
         if (answerNode != null) {
@@ -946,8 +941,7 @@ public class MultiUICtrl : GameUICtrl
     protected void playWithFriends (string _id)
     {
         __opponentIdentifier = _id;
-        bool playing = alreadyPlayingAgainst (_id);
-        if (!playing) {
+        if (!alreadyPlayingAgainst (_id)) {
             showLoading ();
             HTTPManager.getInstance ().doGet ("http://www.game-services.example/bubbledozer/services/get_user_id.php?identifier=" + WWW.EscapeURL (_id), HTTPManager.HTTPReturnType.TEXT, parseFriendInfos);
         } else {
@@ -957,8 +951,7 @@ public class MultiUICtrl : GameUICtrl
     
     protected void parseFriendInfos (object _obj)
     {
-        string res = (string)_obj;
-        XmlDocument xDoc = loadXml (res);
+        XmlDocument xDoc = loadXml ((string)_obj);
         
         XmlNode answerNode = xDoc.SelectSingleNode ("/answer");
         
@@ -971,8 +964,7 @@ public class MultiUICtrl : GameUICtrl
     
     protected void playWithFriendsRealId (string _id)
     {
-        bool playing = alreadyPlayingAgainst (_id);
-        if (!playing) {
+        if (!alreadyPlayingAgainst (_id)) {
             GameObject objChild = __friendsGo [__opponentIdentifier];
             __opponentId = _id;
             foreach (Component widget in objChild.GetComponentsInChildren<Component>()) {
@@ -1105,13 +1097,11 @@ public class MultiUICtrl : GameUICtrl
             rematchId = __rematchList [__opponentId].id;
         }
 
-        string titleDesc = player1 + "\n" + player2;
-        popupEndOfGame.setContent (_won, titleDesc, oponentName, rematchId);
+        popupEndOfGame.setContent (_won, player1 + "\n" + player2, oponentName, rematchId);
         
         if (__castedController.isFriendlyGame () || isFriend (__opponentIdentifier)) {
             if (__messageToShow) {
-                string messageContent = __castedController.getMessage ();
-                popupEndOfGame.setMessage (messageContent, __opponentTexture);
+                popupEndOfGame.setMessage (__castedController.getMessage (), __opponentTexture);
                 __messageToShow = false;
             } else {
                 popupEndOfGame.cleanMessage ();
@@ -1216,8 +1206,7 @@ public class MultiUICtrl : GameUICtrl
             
         if (__castedController.isFriendlyGame () || isFriend (__opponentIdentifier)) {
             if (__messageToShow) {
-                string message = __castedController.getMessage ();
-                popupEndOfRound.setMessage (message, __opponentTexture);
+                popupEndOfRound.setMessage (__castedController.getMessage (), __opponentTexture);
                 __messageToShow = false;
             } else {
                 popupEndOfRound.cleanMessage ();
@@ -1390,11 +1379,7 @@ public class MultiUICtrl : GameUICtrl
     
     public void setPlayerNameCurrentlyPlaying (string _name)
     {
-        string key = "multi_player_turn_playing";
-        
-        string desc = Localization.instance.Get (key);
-        
-        playerTurn.text = desc.Replace ("[player]", _name.ToUpper ());
+        playerTurn.text = Localization.instance.Get ("multi_player_turn_playing").Replace ("[player]", _name.ToUpper ());
     }
     
     public void sendMessageToOpponent (string _message, System.Action<object> _callback)
@@ -1424,7 +1409,6 @@ public class MultiUICtrl : GameUICtrl
         
         string gameId = infos [0];
         string oponentId = infos [1];
-        string sceneId = infos [2];
         
         GameObject go = __gamesGO [gameId];
         
@@ -1455,9 +1439,6 @@ public class MultiUICtrl : GameUICtrl
         
         string gameId = infos [0];
         string oponentId = infos [1];
-        string sceneId = infos [2];
-        
-        GameObject go = __gamesGO [gameId];
         
         GameDetails gd = __games [oponentId];
         
@@ -1536,8 +1517,7 @@ public class MultiUICtrl : GameUICtrl
     {        
         updateScreenshotScore ();
         
-        string resultText = Localization.instance.Get ("multi_you_won_the_game");
-        screenshotResult.text = resultText;
+        screenshotResult.text = Localization.instance.Get ("multi_you_won_the_game");
 
         NGUITools.SetActive (topScreenshot, true);
         NGUITools.SetActive (screenshotResult.gameObject, true);
@@ -1563,8 +1543,7 @@ public class MultiUICtrl : GameUICtrl
     {
         updateScreenshotScore ();
         
-        string resultText = Localization.instance.Get ("multi_you_won_the_round");
-        screenshotResult.text = resultText;
+        screenshotResult.text = Localization.instance.Get ("multi_you_won_the_round");
 
         NGUITools.SetActive (topScreenshot, true);
         NGUITools.SetActive (screenshotResult.gameObject, true);

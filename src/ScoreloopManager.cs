@@ -92,9 +92,8 @@ public class ScoreloopManager : MonoBehaviour
 		__playerScoreArcade = scoreArcade;
 
 		int isAndroid = (Application.platform == RuntimePlatform.Android) ? 1 : 0;
-		string regId = __playerRegId;
 
-		SecurityManager.NewUser(identifier, WWW.EscapeURL(nickname), isAndroid, regId, WWW.EscapeURL(imgFacebook), savedAccount);
+		SecurityManager.NewUser(identifier, WWW.EscapeURL(nickname), isAndroid, __playerRegId, WWW.EscapeURL(imgFacebook), savedAccount);
 	}
 
 	public void connect(System.Action<bool> _cb)

@@ -108,8 +108,6 @@ public class SecurityManager
 
 	static public void DelGame(int _idUser, int _idGame, System.Action<object> _cb)
 	{
-		string t = GetT();
-
 		string checksum = Md5Sum(KeyUtraSecure1 + _idGame + _idUser + KeyUtraSecure2 + KeyUtraSecure3);
 		string url = "http://www.gameservice.example/bubbledozer/services/del_game.php?id_user="+_idUser+"&id_game="+_idGame+"&k="+checksum;
 		HTTPManager.getInstance().doGet(url, HTTPManager.HTTPReturnType.TEXT, _cb);
