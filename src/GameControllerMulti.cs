@@ -471,8 +471,8 @@ public class GameControllerMulti : GameController
 			//premier lancement de la partie, on met les paramètres
 			if(__gameFirstLaunch)
 			{
-				_params.Add("namePlayer1",WWW.EscapeURL(__playersName[0].ToString()));
-				_params.Add("namePlayer2",WWW.EscapeURL(__playersName[1].ToString()));
+				_params.Add("namePlayer1",WWW.EscapeURL(__playersName[0]));
+				_params.Add("namePlayer2",WWW.EscapeURL(__playersName[1]));
 				_params.Add("scene",__levelId);
 				int _isFace = __isFaceToFace ? 1 :0;
 				_params.Add("isFaceToFace",_isFace.ToString());
@@ -606,8 +606,8 @@ public class GameControllerMulti : GameController
 			_params.Add("player1",__playersId[0].ToString());
 			_params.Add("player2",__playersId[1].ToString());
 			
-			_params.Add("namePlayer1",WWW.EscapeURL(__playersName[0].ToString()));
-			_params.Add("namePlayer2",WWW.EscapeURL(__playersName[1].ToString()));
+			_params.Add("namePlayer1",WWW.EscapeURL(__playersName[0]));
+			_params.Add("namePlayer2",WWW.EscapeURL(__playersName[1]));
 			
 			_params.Add("playing",__playersId[getOtherPlayerIndex()].ToString());
 			_params.Add("scene",__levelId);

@@ -491,7 +491,7 @@ public class MultiUICtrl : GameUICtrl
             }
             
             if (__opponentName == null || __opponentName.Equals (string.Empty)) {
-                __opponentName = __castedController.getPlayerName (indexOtherPlayer + 1).ToString ();
+                __opponentName = __castedController.getPlayerName (indexOtherPlayer + 1);
             }
             
             
@@ -577,7 +577,7 @@ public class MultiUICtrl : GameUICtrl
                 } else {
                     goName = "1";
                 }
-                string partyIdLongString = details.id.ToString ();
+                string partyIdLongString = details.id;
                 
                 if (partyIdLongString.Length <= 10) {
                     char[] prefix = new char[10];

@@ -21,7 +21,7 @@ public class PopupMultiLeadboardUICtrl : PopupStandardUICtrl {
 		{
 			showLoading();
 			
-			string id = ScoreloopManager.getInstance().getPlayerId().ToString();
+			string id = ScoreloopManager.getInstance().getPlayerId();
 			// Outside Android and iPhone the player id from MultiUICtrl.USER_ID is used instead.
 			if( Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer)
 			{

@@ -9,7 +9,7 @@ public class UIRemoteTexture : MonoBehaviour
     public void downloadTexture(string _url)
     {
         // parse receives the downloaded object and assumes it is a Texture2D.
-        HTTPManager.getInstance().doGet(_url, HTTPManager.HTTPReturnType.IMAGE, new Action<object>(parse));
+        HTTPManager.getInstance().doGet(_url, HTTPManager.HTTPReturnType.IMAGE, parse);
     }
 
     public virtual void setTexture(Texture2D _text)
