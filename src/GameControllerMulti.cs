@@ -453,7 +453,7 @@ public class GameControllerMulti : GameController
 			Action<object> _next = null;
 			
 			//fin de partie ?
-			if(__playersScore[getOtherPlayerIndex()] < 3)
+			if(__playersScore[getOtherPlayerIndex()] < Constants.NB_ROUNDS_TO_WIN)
 			{
 				//on designe l'autre joueur comme gagnant pour le tour
 				_params.Add("playing",__myPlayerId.ToString());

@@ -602,11 +602,11 @@ public class MultiUICtrl : GameUICtrl
                     if (widgetName.Equals ("Background")) {
                         if (widget is UISlicedSprite) {
                             if (details.canceled) {
-                                ((UISlicedSprite)widget).color = NGUITools.ParseColor ("3c3c39", 0);
+                                ((UISlicedSprite)widget).color = EnvConstants.BROWN_COLOR;
                             } else if (!details.myTurn) {
-                                ((UISlicedSprite)widget).color = NGUITools.ParseColor ("f17f1c", 0);
+                                ((UISlicedSprite)widget).color = EnvConstants.ORANGE_COLOR;
                             } else {
-                                ((UISlicedSprite)widget).color = NGUITools.ParseColor ("78ce24", 0);
+                                ((UISlicedSprite)widget).color = EnvConstants.GREEN_COLOR;
                              
                             }
                         }
@@ -1585,6 +1585,6 @@ public class MultiUICtrl : GameUICtrl
     
     public void playMenuMusic ()
     {
-        SoundsManager.instance.playMusic (0, false);    
+        SoundsManager.instance.playMusic (SoundsManager.MUSIC_MAIN, false);    
     }
 }
