@@ -106,11 +106,11 @@ public class GameControllerMulti : GameController
 		__idGame = _idGame;
 		__myPlayerId = _userId;
 		
-		int _callSpecial = 0;
+		int callSpecial = 0;
 		if(_callSpecialService)
-			_callSpecial = 1;
+			callSpecial = 1;
 		
-		SecurityManager.GetGameState(__myPlayerId,_idGame,_callSpecial,loadGame);
+		SecurityManager.GetGameState(__myPlayerId,_idGame,callSpecial,loadGame);
 		
 		__view = _ctrl;
 	}
@@ -140,8 +140,8 @@ public class GameControllerMulti : GameController
 			XmlAttributeCollection attribute = root.Attributes;
 			
 			// An abandoned game is deleted and nothing else is loaded.
-			int _abandon = int.Parse(attribute.GetNamedItem("abandon").InnerText);
-			if(_abandon == 1)
+			int abandon = int.Parse(attribute.GetNamedItem("abandon").InnerText);
+			if(abandon == 1)
 			{
 				Debug.Log("ABANDON");
 				SecurityManager.DelGame(__myPlayerId,__idGame,abandonGameDeleted);
@@ -161,8 +161,8 @@ public class GameControllerMulti : GameController
 				__playersScore[0] = int.Parse(attribute.GetNamedItem("score_1").InnerText);
 				__playersScore[1] = int.Parse(attribute.GetNamedItem("score_2").InnerText);
 				
-				int _playingId = int.Parse(attribute.GetNamedItem("playing").InnerText);
-				int _isEnded   = int.Parse(attribute.GetNamedItem("is_ended").InnerText);
+				int playingId = int.Parse(attribute.GetNamedItem("playing").InnerText);
+				int isEnded   = int.Parse(attribute.GetNamedItem("is_ended").InnerText);
 				
 				__isFaceToFace = (int.Parse(attribute.GetNamedItem("isFaceToFace").InnerText)==1);
 				__isFriendGame = (int.Parse(attribute.GetNamedItem("isFriendGame").InnerText)==1);
@@ -190,7 +190,7 @@ public class GameControllerMulti : GameController
 				}
 				
 				// fin de round
-				if(_playingId == -1)
+				if(playingId == -1)
 				{
 					//on donne le round "par défault a soit meme"
 					int round = int.Parse(attribute.GetNamedItem("nbRounds").InnerText);
@@ -205,7 +205,7 @@ public class GameControllerMulti : GameController
 					
 					toWaitReplayState(launchNode.OuterXml);
 				}
-				else if(_playingId == __myPlayerId)
+				else if(playingId == __myPlayerId)
 				{
 					//sinon gain normal
 					int round = int.Parse(attribute.GetNamedItem("nbRounds").InnerText);
@@ -218,16 +218,16 @@ public class GameControllerMulti : GameController
 					
 					// is_ended -1, or a round ended by ourselves, starts a fresh round. Any other
 					// value replays the opponent's last launch first.
-					if(_isEnded == -1)
+					if(isEnded == -1)
 					{
 						resetLevel();
 						toPlayState();
 						__roundFirstLaunch = true;
 					}
-					else if(_isEnded == 1)
+					else if(isEnded == 1)
 					{
-						int _endedBy = int.Parse(attribute.GetNamedItem("ended_by").InnerText);
-						if(_endedBy == __myPlayerId)
+						int endedBy = int.Parse(attribute.GetNamedItem("ended_by").InnerText);
+						if(endedBy == __myPlayerId)
 						{
 							resetLevel();
 							toPlayState();
@@ -392,11 +392,11 @@ public class GameControllerMulti : GameController
 		XmlNode root = xml.DocumentElement;
 		XmlAttributeCollection attribute = root.Attributes;
 		
-		int _idGame = int.Parse(attribute.GetNamedItem("id_game").InnerText);
+		int idGame = int.Parse(attribute.GetNamedItem("id_game").InnerText);
 		// The server returns -1 when it could not create the game.
-		if(_idGame != -1)
+		if(idGame != -1)
 		{
-			__idGame = _idGame;
+			__idGame = idGame;
 		
 			toWaitState();
 		}
@@ -437,59 +437,59 @@ public class GameControllerMulti : GameController
 			// Incremented before the < 3 test below, so the third round won ends the game.
 			__playersScore[getOtherPlayerIndex()]++;
 			
-			Dictionary<string, string> _params = new Dictionary<string, string>();
-			_params.Add("id_game",__idGame.ToString());
-			_params.Add("player1",__playersId[0].ToString());
-			_params.Add("player2",__playersId[1].ToString());
+			Dictionary<string, string> args = new Dictionary<string, string>();
+			args.Add("id_game",__idGame.ToString());
+			args.Add("player1",__playersId[0].ToString());
+			args.Add("player2",__playersId[1].ToString());
 			
-			_params.Add("xml",xml);
+			args.Add("xml",xml);
 			
-			_params.Add("score1",__playersScore[0].ToString());
-			_params.Add("score2",__playersScore[1].ToString());
+			args.Add("score1",__playersScore[0].ToString());
+			args.Add("score2",__playersScore[1].ToString());
 			
-			_params.Add("my_user",__myPlayerId.ToString());
-			_params.Add("sender_name",WWW.EscapeURL(__playersName[__myPlayerIndex]));
+			args.Add("my_user",__myPlayerId.ToString());
+			args.Add("sender_name",WWW.EscapeURL(__playersName[__myPlayerIndex]));
 			
-			Action<object> _next = null;
+			Action<object> next = null;
 			
 			//fin de partie ?
 			if(__playersScore[getOtherPlayerIndex()] < Constants.NB_ROUNDS_TO_WIN)
 			{
 				//on designe l'autre joueur comme gagnant pour le tour
-				_params.Add("playing",__myPlayerId.ToString());
-				_next = newRound;
+				args.Add("playing",__myPlayerId.ToString());
+				next = newRound;
 			}
 			else
 			{
 				Debug.Log("LOOSER GAME");
 				
 				//on finit la partie (le joueur courant a perdu)
-				_params.Add("playing","-1");
-				_next = gameEnded;
+				args.Add("playing","-1");
+				next = gameEnded;
 			}
 			
 			//premier lancement de la partie, on met les paramètres
 			if(__gameFirstLaunch)
 			{
-				_params.Add("namePlayer1",WWW.EscapeURL(__playersName[0]));
-				_params.Add("namePlayer2",WWW.EscapeURL(__playersName[1]));
-				_params.Add("scene",__levelId);
-				int _isFace = __isFaceToFace ? 1 :0;
-				_params.Add("isFaceToFace",_isFace.ToString());
+				args.Add("namePlayer1",WWW.EscapeURL(__playersName[0]));
+				args.Add("namePlayer2",WWW.EscapeURL(__playersName[1]));
+				args.Add("scene",__levelId);
+				int isFace = __isFaceToFace ? 1 :0;
+				args.Add("isFaceToFace",isFace.ToString());
 				
-				int _isFriend = __isFriendGame ? 1 :0;
-				_params.Add("isFriendGame",_isFriend.ToString());
+				int isFriend = __isFriendGame ? 1 :0;
+				args.Add("isFriendGame",isFriend.ToString());
 				
-				SecurityManager.EndRoundNewGame(_params,_next);
+				SecurityManager.EndRoundNewGame(args,next);
 			}
 			//premier round on est obligé de créer un nouveau round (pas de tour ni de fin)
 			else if(__roundFirstLaunch)
 			{
-				SecurityManager.EndRoundNewRound(_params,_next);
+				SecurityManager.EndRoundNewRound(args,next);
 			}
 			else
 			{
-				SecurityManager.EndRound(_params,_next);
+				SecurityManager.EndRound(args,next);
 			}
 		}
 		else
@@ -535,14 +535,14 @@ public class GameControllerMulti : GameController
 		XmlNode root = xml.DocumentElement;
 		XmlAttributeCollection attribute = root.Attributes;
 		
-		int _next = int.Parse(attribute.GetNamedItem("next_round").InnerText);
+		int next = int.Parse(attribute.GetNamedItem("next_round").InnerText);
 
 		if(__view != null)
 			__view.endOfRound(true);
 
 		// next_round 1 keeps the answer. reloadRound later loads it with loadGame once the UI
 		// asks.
-		if(_next == 1)
+		if(next == 1)
 		{
 			__lastResult = _result;
 		}
@@ -602,46 +602,46 @@ public class GameControllerMulti : GameController
 		// the other player.
 		if(__gameFirstLaunch)
 		{
-			Dictionary<string, string> _params = new Dictionary<string, string>();
-			_params.Add("player1",__playersId[0].ToString());
-			_params.Add("player2",__playersId[1].ToString());
+			Dictionary<string, string> args = new Dictionary<string, string>();
+			args.Add("player1",__playersId[0].ToString());
+			args.Add("player2",__playersId[1].ToString());
 			
-			_params.Add("namePlayer1",WWW.EscapeURL(__playersName[0]));
-			_params.Add("namePlayer2",WWW.EscapeURL(__playersName[1]));
+			args.Add("namePlayer1",WWW.EscapeURL(__playersName[0]));
+			args.Add("namePlayer2",WWW.EscapeURL(__playersName[1]));
 			
-			_params.Add("playing",__playersId[getOtherPlayerIndex()].ToString());
-			_params.Add("scene",__levelId);
-			int _isFace = __isFaceToFace ? 1 :0;
-			_params.Add("isFaceToFace",_isFace.ToString());
+			args.Add("playing",__playersId[getOtherPlayerIndex()].ToString());
+			args.Add("scene",__levelId);
+			int isFace = __isFaceToFace ? 1 :0;
+			args.Add("isFaceToFace",isFace.ToString());
 			
-			int _isFriend = __isFriendGame ? 1 :0;
-			_params.Add("isFriendGame",_isFriend.ToString());
+			int isFriend = __isFriendGame ? 1 :0;
+			args.Add("isFriendGame",isFriend.ToString());
 			
-			_params.Add("xml",xml);
+			args.Add("xml",xml);
 			
-			SecurityManager.NewGame(_params,gameSaved);
+			SecurityManager.NewGame(args,gameSaved);
 		}
 		else if(__roundFirstLaunch)
 		{
-			Dictionary<string, string> _params = new Dictionary<string, string>();
-			_params.Add("id_game",__idGame.ToString());
-			_params.Add("playing",__playersId[getOtherPlayerIndex()].ToString());
-			_params.Add("sender_name",WWW.EscapeURL(__playersName[__myPlayerIndex]));
+			Dictionary<string, string> args = new Dictionary<string, string>();
+			args.Add("id_game",__idGame.ToString());
+			args.Add("playing",__playersId[getOtherPlayerIndex()].ToString());
+			args.Add("sender_name",WWW.EscapeURL(__playersName[__myPlayerIndex]));
 			
-			_params.Add("xml",xml);
+			args.Add("xml",xml);
 			
-			SecurityManager.NewRound(_params,toWaitState);
+			SecurityManager.NewRound(args,toWaitState);
 		}
 		else
 		{
-			Dictionary<string, string> _params = new Dictionary<string, string>();
-			_params.Add("id_game",__idGame.ToString());
-			_params.Add("sender_name",WWW.EscapeURL(__playersName[__myPlayerIndex]));
+			Dictionary<string, string> args = new Dictionary<string, string>();
+			args.Add("id_game",__idGame.ToString());
+			args.Add("sender_name",WWW.EscapeURL(__playersName[__myPlayerIndex]));
 			
-			_params.Add("xml",xml);
-			_params.Add("playing",__playersId[getOtherPlayerIndex()].ToString());
+			args.Add("xml",xml);
+			args.Add("playing",__playersId[getOtherPlayerIndex()].ToString());
 			
-			SecurityManager.SetGameState(_params,toWaitState);
+			SecurityManager.SetGameState(args,toWaitState);
 		}
 		
 		__gameFirstLaunch = false;
@@ -789,8 +789,8 @@ public class GameControllerMulti : GameController
 		
 		if(__isFaceToFace)
 		{
-			int _playerIndex = getOtherPlayerIndex();
-			__gameEngine.fireTemporized(canonRotation,billeName,__canons[_playerIndex],__extremiteCanons[_playerIndex]);
+			int playerIndex = getOtherPlayerIndex();
+			__gameEngine.fireTemporized(canonRotation,billeName,__canons[playerIndex],__extremiteCanons[playerIndex]);
 		}
 		else
 		{
@@ -810,9 +810,9 @@ public class GameControllerMulti : GameController
 		XmlNode root = xml.DocumentElement;
 		XmlAttributeCollection attribute = root.Attributes;
 		
-		int _winner = int.Parse(attribute.GetNamedItem("winner").InnerText);
+		int winner = int.Parse(attribute.GetNamedItem("winner").InnerText);
 		// Only a winner value of 1 counts as our victory.
-		if(_winner == 1)
+		if(winner == 1)
 		{
 			if(__view != null)
 				__view.endOfGame(true);
@@ -826,21 +826,21 @@ public class GameControllerMulti : GameController
 	
 	public bool sendMessage(string _text)
 	{
-		int _playerId = __playersId[getOtherPlayerIndex()];
+		int playerId = __playersId[getOtherPlayerIndex()];
 		
-		bool _result = true;
+		bool result = true;
 		
-		if(_result)
+		if(result)
 		{
-			Dictionary<string, string> _params = new Dictionary<string, string>();
-			_params.Add("id_game",__idGame.ToString());
-			_params.Add("message_to",_playerId.ToString());
-			_params.Add("message_text",_text);
+			Dictionary<string, string> args = new Dictionary<string, string>();
+			args.Add("id_game",__idGame.ToString());
+			args.Add("message_to",playerId.ToString());
+			args.Add("message_text",_text);
 			
-			SecurityManager.SendMessage(_params,messageSent);
+			SecurityManager.SendMessage(args,messageSent);
 		}
 		
-		return _result;
+		return result;
 	}
 
 	protected void messageSent(object _result)
@@ -853,8 +853,8 @@ public class GameControllerMulti : GameController
 		XmlNode root = xml.DocumentElement;
 		XmlAttributeCollection attribute = root.Attributes;
 		
-		int _messageResult = int.Parse(attribute.GetNamedItem("result").InnerText);
-		if(_messageResult == -1)
+		int messageResult = int.Parse(attribute.GetNamedItem("result").InnerText);
+		if(messageResult == -1)
 		{
 			Debug.Log("ERREUR LORS DE L'ENVOI DU MESSAGE");
 		}
