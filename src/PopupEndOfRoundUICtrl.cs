@@ -24,7 +24,7 @@ public class PopupEndOfRoundUICtrl : PopupStandardUICtrl
 
 	private string messageLabelContent = string.Empty;
 
-    public void setContent( bool _won, string score, string _adversaireName)
+    public void setContent( bool _won, string _score, string _adversaireName)
     {
 		__isPublic = false;
 		
@@ -43,7 +43,7 @@ public class PopupEndOfRoundUICtrl : PopupStandardUICtrl
 
 		// Cleared on every call so text typed in a previous round is not sent again.
 		messageInput.text = string.Empty;
-        this.score.text = score;
+        this.score.text = _score;
     }
 	
 	protected void updateContent()

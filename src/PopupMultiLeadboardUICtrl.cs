@@ -55,7 +55,7 @@ public class PopupMultiLeadboardUICtrl : PopupStandardUICtrl {
 		XmlDocument xml = new XmlDocument();
 		xml.LoadXml((string)_obj);
 		XmlNode noeud = xml.SelectSingleNode("answer");
-		GameObject prefabTest = (GameObject)Resources.Load( "history_friends");
+		GameObject prefab = (GameObject)Resources.Load( "history_friends");
 		
 		foreach( XmlNode node in noeud.ChildNodes)
 		{
@@ -66,7 +66,7 @@ public class PopupMultiLeadboardUICtrl : PopupStandardUICtrl {
 			string oppo = attrs.GetNamedItem( "opponentScore").Value;
 			string photo = WWW.UnEscapeURL( attrs.GetNamedItem( "opponentImgUrl").Value);
 			
-			GameObject go = NGUITools.AddChild( table.gameObject, prefabTest);
+			GameObject go = NGUITools.AddChild( table.gameObject, prefab);
 			
 			// Each row is named after the opponent id.
 			go.gameObject.name = idOppo;
@@ -92,21 +92,21 @@ public class PopupMultiLeadboardUICtrl : PopupStandardUICtrl {
 				{
 					if( child.gameObject.name.Equals("Photo"))
 					{
-						UIUserPicture uji = (UIUserPicture)child;
+						UIUserPicture picture = (UIUserPicture)child;
 						// Pictures are cached by nickname, not by opponent id.
-						uji.userId = name;
+						picture.userId = name;
 						if( UserTextureHolder.GetInstance().containTexture(name))
 						{
-							uji.loadTexture();
+							picture.loadTexture();
 						}
 						else
 						{
 							// Shows the default avatar until the download finishes; with no URL it
 							// stays.
-							uji.setTexture( UserTextureHolder.GetInstance().getTexture( "default_avatar"));
+							picture.setTexture( UserTextureHolder.GetInstance().getTexture( "default_avatar"));
 							if( !photo.Equals( string.Empty))
 							{
-								uji.getTexture( photo);
+								picture.getTexture( photo);
 							}
 						}
 					}

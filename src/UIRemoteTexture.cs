@@ -12,7 +12,7 @@ public class UIRemoteTexture : MonoBehaviour
         HTTPManager.getInstance().doGet(_url, HTTPManager.HTTPReturnType.IMAGE, parse);
     }
 
-    public virtual void setTexture(Texture2D _text)
+    public virtual void setTexture(Texture2D _texture)
     {
         UITexture texture = GetComponent<UITexture>();
         if (texture == null)
@@ -20,7 +20,7 @@ public class UIRemoteTexture : MonoBehaviour
 
         // Each call creates a new material, and the old material is not destroyed here.
         texture.material = new Material(shader);
-        texture.material.mainTexture = _text;
+        texture.material.mainTexture = _texture;
     }
 
     public void destroyTexture()
@@ -35,9 +35,9 @@ public class UIRemoteTexture : MonoBehaviour
         Debug.Log("SET DEFAULT TEXTURE");
     }
 
-    public void parse(object _text)
+    public void parse(object _texture)
     {
-        setTexture((Texture2D)_text);
+        setTexture((Texture2D)_texture);
     }
 
 }

@@ -6,19 +6,19 @@ using UnityEngine;
 public class UIUserPicture : UIRemoteTexture {
 	public string userId;
 	
-	public void setTexture(Texture2D _text, bool ignoreHolder){
+	public void setTexture(Texture2D _texture, bool ignoreHolder){
 		UserTextureHolder holder = UserTextureHolder.GetInstance();
 		if(!ignoreHolder)
-			holder.addTexture(userId, _text);
-		base.setTexture(_text);
+			holder.addTexture(userId, _texture);
+		base.setTexture(_texture);
 	}
 	
 	public void loadTexture(){
 		base.setTexture(UserTextureHolder.GetInstance().getTexture(userId));
 	}
 	
-	public override void setTexture(Texture2D _text){
-		setTexture(_text, true);
+	public override void setTexture(Texture2D _texture){
+		setTexture(_texture, true);
 	}
 	
 	public void getTexture(string _url){
