@@ -28,7 +28,7 @@ public class HomeUICtrl : UIController {
 
 	public void playMusic()
 	{
-		SoundsManager.instance.playMusic(0, false);
+		SoundsManager.instance.playMusic(SoundsManager.MUSIC_MAIN, false);
 	}
 
 	public void stopMusic()

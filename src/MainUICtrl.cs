@@ -218,7 +218,7 @@ public class MainUICtrl : UIController {
 
 	public void playClickEffect()
 	{
-		SoundsManager.instance.playSound(15, 0f);
+		SoundsManager.instance.playSound(SoundsManager.SOUNDS_CLICK, 0f);
 	}
 
 	public void buy()
