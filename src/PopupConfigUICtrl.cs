@@ -174,12 +174,12 @@ public class PopupConfigUICtrl : UIController
 			{
 				useNotifs = checkboxNotifs.isChecked;
 				
-				int _parm = 0;
+				int parm = 0;
 				if( useNotifs)
-					_parm = 1;
+					parm = 1;
 				
 				showLoading();
-				SecurityManager.SetNotifsActive( int.Parse(ScoreloopManager.getInstance().getPlayerId()), _parm, parseSwitchNotif);
+				SecurityManager.SetNotifsActive( int.Parse(ScoreloopManager.getInstance().getPlayerId()), parm, parseSwitchNotif);
 			}
 			else
 			{
@@ -232,12 +232,12 @@ public class PopupConfigUICtrl : UIController
 			{
 				ispublic = checkboxPublic.isChecked;
 				
-				int _parm = 0;
+				int parm = 0;
 				if( ispublic)
-					_parm = 1;
+					parm = 1;
 				
 				showLoading();
-				SecurityManager.SetUserPublic( int.Parse(ScoreloopManager.getInstance().getPlayerId()), _parm, parseSwitchPublic);
+				SecurityManager.SetUserPublic( int.Parse(ScoreloopManager.getInstance().getPlayerId()), parm, parseSwitchPublic);
 			}
 			else
 			{

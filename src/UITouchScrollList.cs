@@ -41,13 +41,13 @@ public class UITouchScrollList : IgnoreTimeScale{
 	}
 	
 	public void focusOn(int _id){
-		int _idFinal = _id;
+		int idFinal = _id;
 		// Out-of-range ids clamp to the first or last anchor.
-		if(_id >= __anchorX.Length) _idFinal = __anchorX.Length - 1;
-		else if(_id < 0) _idFinal = 0;
+		if(_id >= __anchorX.Length) idFinal = __anchorX.Length - 1;
+		else if(_id < 0) idFinal = 0;
 		Hashtable options = new Hashtable();
 		options.Add("islocal", true);
-		options.Add("x", __absoluteX - __anchorX[_idFinal]);
+		options.Add("x", __absoluteX - __anchorX[idFinal]);
 		options.Add("time", repositionTime);
 		options.Add("easetype", tweenType);
 		iTween.MoveTo(target, options);
