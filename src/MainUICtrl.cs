@@ -112,8 +112,7 @@ public class MainUICtrl : UIController {
 		if(_notif.StartsWith("bbdozer"))
 		{
 			// Drops the 7-character "bbdozer" prefix, then unescapes the rest as URL text.
-			string notif = WWW.UnEscapeURL(_notif.Substring(7));
-			__notifsList.Push(notif);
+			__notifsList.Push(WWW.UnEscapeURL(_notif.Substring(7)));
 				
 			AndroidJavaClass activityClass = new AndroidJavaClass("com.obvozo.bubbledozerlite.GCMIntentService");
 			activityClass.CallStatic("DeleteNotif");

@@ -35,12 +35,9 @@ public class ResolutionSwitchController : MonoBehaviour
     void Start()
     {
 
-        int controllerHeigth = Screen.height;
-		int controllerWidth = Screen.width;
-		
 		// When forceHD is set, HD is picked on any screen, unless forceSD is also set. forceSD
 		// wins over both.
-		if (controllerHeigth >= HDResolutionCutOff || forceHD)
+		if (Screen.height >= HDResolutionCutOff || forceHD)
 		{
 			if (!forceSD)
 			{

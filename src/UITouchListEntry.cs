@@ -90,9 +90,8 @@ public class UITouchListEntry : IgnoreTimeScale {
 		}
 		
 		if(mooving && container != null){
-			float t = container.transform.localPosition.y;
 			// More than 10 units of vertical panel travel counts as a scroll.
-			scrolled = (Mathf.Abs(t - yStart) > 10f);
+			scrolled = (Mathf.Abs(container.transform.localPosition.y - yStart) > 10f);
 			
 			if(scrolled){
 				restore();
